@@ -1,0 +1,100 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// What the editor's scene files hold: each scene's objects, their scripts and the UI objects
+/// their fields point at.
+/// </summary>
+public static class Scenes
+{
+    public static void Register()
+    {
+        EngineLoop.RegisterScene("boot", Boot);
+        EngineLoop.RegisterScene(GameBoss.sceneMain, MainScene);
+        EngineLoop.RegisterScene(GameBoss.sceneSignIn, SignInScene);
+        EngineLoop.RegisterScene(GameBoss.sceneCreateAccount, () => { });
+        EngineLoop.RegisterScene(GameBoss.sceneForgotPassword, () => { });
+        EngineLoop.RegisterScene(GameBoss.sceneCharacterSelection, () => { });
+    }
+
+    static T Script<T>(string name) where T : Component
+    {
+        return new GameObject(name).AddComponent<T>();
+    }
+
+    static GameObject Child(Transform parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent);
+        return go;
+    }
+
+    /// <summary>
+    /// Fills the script's unset UI fields with fresh objects named after the fields, under the
+    /// given parent (the script's own object by default). A GameObject field named "...Button"
+    /// holds a Button, as in the editor.
+    /// </summary>
+    public static void Fill(Component script, Transform under = null)
+    {
+        foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+        {
+            bool ui = f.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(f.FieldType);
+            if (!ui || f.GetValue(script) as UnityEngine.Object) continue;
+            GameObject go = Child(under ?? script.transform, f.Name);
+            if (f.FieldType == typeof(GameObject))
+            {
+                if (f.Name.EndsWith("Button")) go.AddComponent<Button>();
+                f.SetValue(script, go);
+            }
+            else f.SetValue(script, go.AddComponent(f.FieldType));
+        }
+    }
+
+    /// <summary>A Text child whose LocalizedText shows the language file's value for the key.</summary>
+    static void Label(GameObject parent, string key)
+    {
+        GameObject label = Child(parent.transform, "label");
+        label.AddComponent<Text>();
+        label.AddComponent<LocalizedText>().key = key;
+    }
+
+    static void ModalPanel()
+    {
+        ModalPanel panel = Script<ModalPanel>("ModalPanel");
+        panel.modalPanelObject = Child(panel.transform, "modalPanelObject");
+        Fill(panel, panel.modalPanelObject.transform);
+        panel.modalPanelObject.SetActive(false);
+    }
+
+    static void Boot()
+    {
+        Script<GameBoss>("GameBoss");
+        Script<DataManager>("DataManager");
+        Script<LocalizationManager>("LocalizationManager");
+        Script<EventSystemSpawner>("EventSystemSpawner");
+    }
+
+    static void MainScene()
+    {
+        MainScreen main = Script<MainScreen>("MainScreen");
+        Fill(main);
+        Label(main.createAccountButton, "mainCreateAccount");
+        Label(main.signInButton, "mainSignIn");
+        Label(main.signOutButton, "mainSignOut");
+        Label(main.selectCharacterButton, "mainSelectCharacter");
+        Label(main.loadingPanel, "loading");
+        main.loadingPanel.SetActive(false);
+        ModalPanel();
+    }
+
+    static void SignInScene()
+    {
+        SignIn signIn = Script<SignIn>("SignIn");
+        Fill(signIn);
+        Label(signIn.loadingPanel, "loading");
+        signIn.loadingPanel.SetActive(false);
+        ModalPanel();
+    }
+}

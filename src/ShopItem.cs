@@ -1,0 +1,67 @@
+using UnityEngine;
+
+/// <summary>
+/// Game-store good (potions, wards); itemEffectAmount fills the {0} of its description.
+/// </summary>
+[System.Serializable]
+public class ShopItem : IAllItems
+{
+    public string itemName;
+
+    public string itemShortName;
+
+    public string itemRarity;
+
+    /// <summary>
+    /// The inventory type copied into CharInventory.itemType.
+    /// </summary>
+    public string itemType;
+
+    public int itemPrice;
+
+    public string itemIcon;
+
+    public bool isMagical;
+
+    public int itemEffectAmount;
+
+    string IAllItems.GetType()
+    {
+        return itemType;
+    }
+
+    int IAllItems.GetPrice()
+    {
+        return itemPrice;
+    }
+
+    string IAllItems.GetRarity()
+    {
+        return itemRarity;
+    }
+
+    bool IAllItems.GetisMagical()
+    {
+        return isMagical;
+    }
+
+    string IAllItems.GetIcon()
+    {
+        return itemIcon;
+    }
+
+    string IAllItems.GetName()
+    {
+        return itemName;
+    }
+
+    string IAllItems.GetShortName()
+    {
+        return itemShortName;
+    }
+
+    int IAllItems.GetEffectAmount()
+    {
+        return itemEffectAmount;
+    }
+}

@@ -1,0 +1,69 @@
+using UnityEngine;
+
+/// <summary>
+/// Spell or cantrip a character learns; casting costs spellPoints.
+/// </summary>
+[System.Serializable]
+public class SpellItem : IAllItems
+{
+    public string itemName;
+
+    public string itemShortName;
+
+    public string itemRarity;
+
+    /// <summary>
+    /// The inventory type copied into CharInventory.itemType.
+    /// </summary>
+    public string itemType;
+
+    public int itemPrice;
+
+    public string itemIcon;
+
+    public bool isMagical;
+
+    public int spellPoints;
+
+    public bool isCantrip;
+
+    string IAllItems.GetType()
+    {
+        return itemType;
+    }
+
+    int IAllItems.GetPrice()
+    {
+        return itemPrice;
+    }
+
+    string IAllItems.GetRarity()
+    {
+        return itemRarity;
+    }
+
+    bool IAllItems.GetisMagical()
+    {
+        return isMagical;
+    }
+
+    string IAllItems.GetIcon()
+    {
+        return itemIcon;
+    }
+
+    string IAllItems.GetName()
+    {
+        return itemName;
+    }
+
+    string IAllItems.GetShortName()
+    {
+        return itemShortName;
+    }
+
+    int IAllItems.GetEffectAmount()
+    {
+        return 0;
+    }
+}

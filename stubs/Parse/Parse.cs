@@ -1,0 +1,382 @@
+// Stand-in for the Parse backend and its client SDK: a local server that keeps users and
+// objects in one JSON data file (ParseServer.DataFile; a new file starts from parse-seed.json),
+// and the client classes the game calls. Calls answer at once with completed tasks.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+
+namespace Parse
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ParseClassNameAttribute : Attribute
+    {
+        public ParseClassNameAttribute(string className) { ClassName = className; }
+        public string ClassName { get; private set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Property)]
+    public sealed class ParseFieldNameAttribute : Attribute
+    {
+        public ParseFieldNameAttribute(string fieldName) { FieldName = fieldName; }
+        public string FieldName { get; private set; }
+    }
+
+    public class ParseException : Exception
+    {
+        public enum ErrorCode { OtherCause = -1, InternalServerError = 1, ConnectionFailed = 100, ObjectNotFound = 101, InvalidQuery = 102 }
+
+        public ParseException(ErrorCode code, string message) : base(message) { Code = code; }
+
+        public ErrorCode Code { get; private set; }
+    }
+
+    public struct ParseGeoPoint
+    {
+        public ParseGeoPoint(double latitude, double longitude) { Latitude = latitude; Longitude = longitude; }
+        public double Latitude { get; set; }
+        public double Longitude { get; set; }
+    }
+
+    /// <summary>The stand-in server: one JSON file of rows by class name and objectId.</summary>
+    public static class ParseServer
+    {
+        static readonly object gate = new object();
+        static readonly Random rnd = new Random();
+
+        /// <summary>The data file; a setting of the host names it.</summary>
+        public static string DataFile { get; set; } = "parse-data.json";
+
+        /// <summary>A fresh start of the client against that data file: nobody is signed in.</summary>
+        public static void Start(string dataFile)
+        {
+            DataFile = dataFile;
+            ParseUser.CurrentUser = null;
+        }
+
+        public static string SeedFile { get { return Path.Combine(AppContext.BaseDirectory, "parse-seed.json"); } }
+
+        internal static JObject Load()
+        {
+            string path = File.Exists(DataFile) ? DataFile : SeedFile;
+            return JObject.Parse(File.ReadAllText(path));
+        }
+
+        internal static void Store(JObject db)
+        {
+            string dir = Path.GetDirectoryName(Path.GetFullPath(DataFile));
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(DataFile, db.ToString());
+        }
+
+        internal static T Change<T>(Func<JObject, T> change)
+        {
+            lock (gate)
+            {
+                JObject db = Load();
+                T result = change(db);
+                Store(db);
+                return result;
+            }
+        }
+
+        internal static JObject Table(JObject db, string className)
+        {
+            if (!(db[className] is JObject table)) db[className] = table = new JObject();
+            return table;
+        }
+
+        internal static IEnumerable<KeyValuePair<string, JObject>> Rows(string className)
+        {
+            lock (gate)
+            {
+                JObject table = Load()[className] as JObject ?? new JObject();
+                return table.Properties().Select(p => new KeyValuePair<string, JObject>(p.Name, (JObject)p.Value)).ToList();
+            }
+        }
+
+        internal static string NewId()
+        {
+            const string chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
+            lock (rnd) return new string(Enumerable.Range(0, 10).Select(i => chars[rnd.Next(chars.Length)]).ToArray());
+        }
+    }
+
+    public class ParseObject
+    {
+        static readonly Dictionary<string, Type> subclasses = new Dictionary<string, Type>();
+
+        internal readonly Dictionary<string, object> data = new Dictionary<string, object>();
+        readonly HashSet<string> dirtyKeys = new HashSet<string>();
+
+        public ParseObject() { ClassName = ClassNameOf(GetType()); }
+
+        public string ClassName { get; internal set; }
+        public string ObjectId { get; set; }
+
+        public bool IsDirty { get { return ObjectId == null || dirtyKeys.Count > 0; } }
+
+        internal static string ClassNameOf(Type type)
+        {
+            ParseClassNameAttribute a = type.GetCustomAttribute<ParseClassNameAttribute>();
+            return a != null ? a.ClassName : type == typeof(ParseUser) ? "_User" : type.Name;
+        }
+
+        public static void RegisterSubclass<T>() where T : ParseObject, new()
+        {
+            subclasses[ClassNameOf(typeof(T))] = typeof(T);
+        }
+
+        internal static ParseObject Create(string className, string objectId)
+        {
+            Type type = className == "_User" ? typeof(ParseUser) : subclasses.TryGetValue(className, out Type t) ? t : typeof(ParseObject);
+            ParseObject o = (ParseObject)Activator.CreateInstance(type);
+            o.ClassName = className;
+            o.ObjectId = objectId;
+            return o;
+        }
+
+        protected T GetProperty<T>(string propertyName)
+        {
+            TryGetValue(propertyName, out T value);
+            return value;
+        }
+
+        protected void SetProperty<T>(T value, string propertyName) { this[propertyName] = value; }
+
+        public virtual object this[string key]
+        {
+            get { return data[key]; }
+            set { data[key] = value; dirtyKeys.Add(key); }
+        }
+
+        public bool ContainsKey(string key) { return data.ContainsKey(key); }
+
+        public bool TryGetValue<T>(string key, out T result)
+        {
+            result = default(T);
+            if (!data.TryGetValue(key, out object v) || v == null) return false;
+            result = (T)Convert(v, typeof(T));
+            return true;
+        }
+
+        static object Convert(object v, Type type)
+        {
+            if (type.IsInstanceOfType(v)) return v;
+            if (v is IEnumerable list && !(v is string) && type.IsGenericType)
+            {
+                Type element = type.GetGenericArguments()[0];
+                IList converted = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
+                foreach (object item in list) converted.Add(Convert(item, element));
+                return converted;
+            }
+            return System.Convert.ChangeType(v, Nullable.GetUnderlyingType(type) ?? type);
+        }
+
+        IList<object> ListOf(string key)
+        {
+            return data.TryGetValue(key, out object v) && v is IEnumerable e && !(v is string)
+                ? e.Cast<object>().ToList() : new List<object>();
+        }
+
+        /// <summary>Each list operation stores a new list under the key.</summary>
+        public void AddToList(string key, object value) { AddRangeToList(key, new[] { value }); }
+
+        public void AddRangeToList<T>(string key, IEnumerable<T> values)
+        {
+            IList<object> list = ListOf(key);
+            foreach (T v in values) list.Add(v);
+            this[key] = list;
+        }
+
+        public void RemoveAllFromList<T>(string key, IEnumerable<T> values)
+        {
+            List<object> remove = values.Cast<object>().ToList();
+            this[key] = ListOf(key).Where(v => !remove.Any(r => Equals(r, v))).ToList();
+        }
+
+        public void Increment(string key)
+        {
+            this[key] = data.TryGetValue(key, out object v) && v != null ? System.Convert.ToInt64(v) + 1 : 1L;
+        }
+
+        public Task SaveAsync()
+        {
+            try
+            {
+                Save();
+                return Task.CompletedTask;
+            }
+            catch (ParseException e)
+            {
+                return Task.FromException(e);
+            }
+        }
+
+        internal void Save()
+        {
+            foreach (object v in data.Values)
+                if (v is ParseObject pointed && pointed.ObjectId == null) pointed.Save();
+            ParseServer.Change(db =>
+            {
+                JObject table = ParseServer.Table(db, ClassName);
+                JObject row;
+                if (ObjectId == null)
+                {
+                    ObjectId = ParseServer.NewId();
+                    table[ObjectId] = row = new JObject();
+                    foreach (string key in data.Keys) dirtyKeys.Add(key);
+                }
+                else if ((row = table[ObjectId] as JObject) == null)
+                    throw new ParseException(ParseException.ErrorCode.ObjectNotFound, "Object not found.");
+                foreach (string key in dirtyKeys) row[key] = Encode(data[key]);
+                return row;
+            });
+            dirtyKeys.Clear();
+        }
+
+        public Task DeleteAsync()
+        {
+            ParseServer.Change(db => ParseServer.Table(db, ClassName).Remove(ObjectId));
+            return Task.CompletedTask;
+        }
+
+        internal static JToken Encode(object v)
+        {
+            if (v == null) return JValue.CreateNull();
+            if (v is ParseObject o) return new JObject { ["__type"] = "Pointer", ["className"] = o.ClassName, ["objectId"] = o.ObjectId };
+            if (v is ParseGeoPoint g) return new JObject { ["__type"] = "GeoPoint", ["latitude"] = g.Latitude, ["longitude"] = g.Longitude };
+            if (v is IEnumerable e && !(v is string)) return new JArray(e.Cast<object>().Select(Encode));
+            return JToken.FromObject(v);
+        }
+
+        internal static object Decode(JToken t)
+        {
+            switch (t.Type)
+            {
+                case JTokenType.Null: return null;
+                case JTokenType.Array: return t.Select(Decode).ToList();
+                case JTokenType.Object:
+                    if ((string)t["__type"] == "Pointer") return Create((string)t["className"], (string)t["objectId"]);
+                    if ((string)t["__type"] == "GeoPoint") return new ParseGeoPoint((double)t["latitude"], (double)t["longitude"]);
+                    return t.ToObject<Dictionary<string, object>>();
+                default: return ((JValue)t).Value;
+            }
+        }
+
+        internal void Fill(JObject row)
+        {
+            data.Clear();
+            foreach (JProperty p in row.Properties()) data[p.Name] = Decode(p.Value);
+            dirtyKeys.Clear();
+        }
+
+        internal static bool SameValue(object stored, object wanted)
+        {
+            if (wanted is ParseObject po) return stored is ParseObject so && so.ObjectId == po.ObjectId && so.ObjectId != null;
+            if (stored == null || wanted == null) return stored == null && wanted == null;
+            if (stored is IConvertible && wanted is IConvertible && !(stored is string) && !(wanted is string) && !(stored is bool))
+                return System.Convert.ToDouble(stored) == System.Convert.ToDouble(wanted);
+            return Equals(stored, wanted);
+        }
+    }
+
+    public class ParseUser : ParseObject
+    {
+        public static ParseUser CurrentUser { get; internal set; }
+
+        public string Username { get { return GetProperty<string>("username"); } }
+
+        /// <summary>Fails with "Invalid username/password." unless the pair matches a stored user.</summary>
+        public static Task<ParseUser> LogInAsync(string username, string password)
+        {
+            foreach (KeyValuePair<string, JObject> row in ParseServer.Rows("_User"))
+                if ((string)row.Value["username"] == username && (string)row.Value["password"] == password)
+                {
+                    ParseUser user = (ParseUser)Create("_User", row.Key);
+                    user.Fill(row.Value);
+                    user.data.Remove("password");
+                    CurrentUser = user;
+                    return Task.FromResult(user);
+                }
+            return Task.FromException<ParseUser>(new ParseException(ParseException.ErrorCode.ObjectNotFound, "Invalid username/password."));
+        }
+
+        public static Task LogOutAsync()
+        {
+            CurrentUser = null;
+            return Task.CompletedTask;
+        }
+    }
+
+    public class ParseQuery<T> where T : ParseObject, new()
+    {
+        readonly List<Func<JObject, bool>> constraints = new List<Func<JObject, bool>>();
+
+        public ParseQuery() { }
+
+        ParseQuery(ParseQuery<T> source, Func<JObject, bool> constraint)
+        {
+            constraints.AddRange(source.constraints);
+            constraints.Add(constraint);
+        }
+
+        string ClassName { get { return ParseObject.ClassNameOf(typeof(T)); } }
+
+        /// <summary>Values match by value; a ParseObject matches a pointer to the same objectId.</summary>
+        public ParseQuery<T> WhereEqualTo(string key, object value)
+        {
+            return new ParseQuery<T>(this, row => row[key] != null && ParseObject.SameValue(ParseObject.Decode(row[key]), value));
+        }
+
+        List<T> Run()
+        {
+            List<T> found = new List<T>();
+            foreach (KeyValuePair<string, JObject> row in ParseServer.Rows(ClassName))
+                if (constraints.All(c => c(row.Value)))
+                {
+                    T o = new T();
+                    o.ObjectId = row.Key;
+                    o.Fill(row.Value);
+                    found.Add(o);
+                }
+            return found;
+        }
+
+        public Task<IEnumerable<T>> FindAsync() { return Task.FromResult<IEnumerable<T>>(Run()); }
+
+        public Task<T> FirstAsync()
+        {
+            T first = Run().FirstOrDefault();
+            return first != null ? Task.FromResult(first)
+                : Task.FromException<T>(new ParseException(ParseException.ErrorCode.ObjectNotFound, "No results matched the query."));
+        }
+
+        public Task<T> GetAsync(string objectId)
+        {
+            T found = new ParseQuery<T>(this, row => true).Run().FirstOrDefault(o => o.ObjectId == objectId);
+            return found != null ? Task.FromResult(found)
+                : Task.FromException<T>(new ParseException(ParseException.ErrorCode.ObjectNotFound, "Object not found."));
+        }
+    }
+
+    public static class ParseExtensions
+    {
+        public static Task SaveAllAsync<T>(this IEnumerable<T> objects) where T : ParseObject
+        {
+            try
+            {
+                foreach (T o in objects) o.Save();
+                return Task.CompletedTask;
+            }
+            catch (ParseException e)
+            {
+                return Task.FromException(e);
+            }
+        }
+    }
+}

@@ -1,0 +1,27 @@
+// Stand-in for Unity Analytics: keeps and prints each custom event it is given.
+using System.Collections.Generic;
+
+namespace UnityEngine.Analytics
+{
+    public enum AnalyticsResult { Ok }
+
+    public static class Analytics
+    {
+        public static readonly List<string> Events = new List<string>();
+
+        public static AnalyticsResult CustomEvent(string customEventName)
+        {
+            return CustomEvent(customEventName, null);
+        }
+
+        public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
+        {
+            string line = customEventName;
+            if (eventData != null)
+                foreach (KeyValuePair<string, object> pair in eventData) line += " " + pair.Key + "=" + pair.Value;
+            Events.Add(line);
+            Debug.Log("[Analytics] " + line);
+            return AnalyticsResult.Ok;
+        }
+    }
+}
