@@ -73,6 +73,16 @@ public static class Scenes
         Script<GameBoss>("GameBoss");
         Script<DataManager>("DataManager");
         Script<LocalizationManager>("LocalizationManager");
+        Script<chm>("chm");
+        Script<Purchaser>("Purchaser");
+        MrSound sound = Script<MrSound>("MrSound");
+        Fill(sound);
+        sound.musicSource.clip = Resources.Load<AudioClip>("Sounds/music");
+        sound.templeHeal = Resources.Load<AudioClip>("Sounds/templeHeal");
+        sound.levelUp = Resources.Load<AudioClip>("Sounds/levelUp");
+        sound.achievement = Resources.Load<AudioClip>("Sounds/achievement");
+        sound.chestOpen = Resources.Load<AudioClip>("Sounds/chestOpen");
+        sound.objectFound = Resources.Load<AudioClip>("Sounds/objectFound");
         Script<EventSystemSpawner>("EventSystemSpawner");
     }
 

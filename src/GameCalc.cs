@@ -44,6 +44,8 @@ public static class GameCalc
             return 0;
     }
 
+    public const float feetToMeters = 0.3048f;
+
     static System.Random rnd = new System.Random();
     static bool deepDebug = false;
     

@@ -555,7 +555,7 @@ public class SpawnMob2 : MonoBehaviour
                 // if new player, spawn monster very close if it hasn't already been done
                 if (newPlayer && newbienearbyMobCount < 2)
                 {
-                    int newRoll = GameCalc.DiceRoll(1, 10);
+                    int newRoll = GameCalc.DiceRoll(1, 10, 0);
                     if (newRoll <= 5)
                     {
                         newMob.itemShortName = "twisted sapling";
@@ -748,7 +748,7 @@ public class SpawnMob2 : MonoBehaviour
                 else
                 {
                     // otherwise random roll
-                    int npcTypeIdx = GameCalc.DiceRoll(1, GameBoss.npcTypes.Count) - 1;
+                    int npcTypeIdx = GameCalc.DiceRoll(1, GameBoss.npcTypes.Count, 0) - 1;
                     newNPC.itemShortName = GameBoss.npcTypes[npcTypeIdx];
                 }
 

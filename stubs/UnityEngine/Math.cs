@@ -95,6 +95,8 @@ namespace UnityEngine
         public const float Deg2Rad = (float)(Math.PI / 180);
         public const float Rad2Deg = (float)(180 / Math.PI);
         public static float Abs(float f) { return Math.Abs(f); }
+        public static float Min(float a, float b) { return Math.Min(a, b); }
+        public static float Max(float a, float b) { return Math.Max(a, b); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Sin(float f) { return (float)Math.Sin(f); }
         public static float Cos(float f) { return (float)Math.Cos(f); }
