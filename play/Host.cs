@@ -82,6 +82,7 @@ public class Host
                 case "show": EngineLoop.RunOnMain(Show); break;
                 case "press": EngineLoop.RunOnMain(() => Press(rest)); break;
                 case "type": EngineLoop.RunOnMain(() => TypeText(rest)); break;
+                case "choose": EngineLoop.RunOnMain(() => Choose(rest)); break;
                 default: Print("unknown command: " + words[0]); break;
             }
         }
@@ -108,6 +109,8 @@ public class Host
             if (c is Text text) Print(path + ": " + text.text);
             else if (c is Button) Print("[button] " + path);
             else if (c is InputField input) Print("[input] " + path + ": " + input.text);
+            else if (c is Dropdown dropdown) Print("[dropdown] " + path + ": " + string.Join(" | ", dropdown.options.Select((o, i) => (i == dropdown.value ? "*" : "") + o.text)));
+            else if (c is Toggle toggle) Print("[toggle] " + path + ": " + (toggle.isOn ? "on" : "off"));
             else if (c is Slider slider) Print("[slider] " + path + ": " + slider.value.ToString(CultureInfo.InvariantCulture));
         }
         for (int i = 0; i < go.transform.childCount; i++)
@@ -165,6 +168,27 @@ public class Host
         object[] args = ps.Length == 0 ? new object[0]
             : new[] { Convert.ChangeType(parts.Length > 1 ? parts[1] : string.Empty, ps[0].ParameterType, CultureInfo.InvariantCulture) };
         m.Invoke(c, args);
+    }
+
+    /// <summary>Picks the Dropdown option with that text, or turns on the toggle of that name in the ToggleGroup.</summary>
+    void Choose(string spec)
+    {
+        string[] parts = spec.Split(new[] { ' ' }, 2);
+        Component c = Target(parts[0], out string member);
+        string text = parts.Length > 1 ? parts[1] : string.Empty;
+        object held = Member(c, member);
+        Dropdown dropdown = held as Dropdown ?? (held as GameObject)?.GetComponent<Dropdown>();
+        if (dropdown != null)
+        {
+            int index = dropdown.options.FindIndex(o => o.text == text);
+            if (index < 0) throw new ArgumentException("no option " + text);
+            dropdown.value = index;
+            return;
+        }
+        ToggleGroup group = held as ToggleGroup ?? (held as GameObject)?.GetComponent<ToggleGroup>();
+        Toggle toggle = group?.GetComponentsInChildren<Toggle>().FirstOrDefault(t => t.group == group && t.name == text);
+        if (toggle == null) throw new ArgumentException("no toggle " + text);
+        toggle.isOn = true;
     }
 
     void TypeText(string spec)

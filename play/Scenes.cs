@@ -16,7 +16,9 @@ public static class Scenes
         EngineLoop.RegisterScene(GameBoss.sceneSignIn, SignInScene);
         EngineLoop.RegisterScene(GameBoss.sceneCreateAccount, () => { });
         EngineLoop.RegisterScene(GameBoss.sceneForgotPassword, () => { });
-        EngineLoop.RegisterScene(GameBoss.sceneCharacterSelection, () => { });
+        EngineLoop.RegisterScene(GameBoss.sceneCharacterSelection, CharacterSelectionScene);
+        EngineLoop.RegisterScene(GameBoss.sceneCharacterCreation, CharacterCreationScene);
+        EngineLoop.RegisterScene(GameBoss.sceneExplore, () => { });
     }
 
     static T Script<T>(string name) where T : Component
@@ -36,12 +38,12 @@ public static class Scenes
     /// given parent (the script's own object by default). A GameObject field named "...Button"
     /// holds a Button, as in the editor.
     /// </summary>
-    public static void Fill(Component script, Transform under = null)
+    public static void Fill(Component script, Transform under = null, params string[] names)
     {
         foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
         {
             bool ui = f.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(f.FieldType);
-            if (!ui || f.GetValue(script) as UnityEngine.Object) continue;
+            if (!ui || f.GetValue(script) as UnityEngine.Object || (names.Length > 0 && Array.IndexOf(names, f.Name) < 0)) continue;
             GameObject go = Child(under ?? script.transform, f.Name);
             if (f.FieldType == typeof(GameObject))
             {
@@ -97,6 +99,50 @@ public static class Scenes
         Label(main.loadingPanel, "loading");
         main.loadingPanel.SetActive(false);
         ModalPanel();
+    }
+
+    /// <summary>A list row: a TextItem whose Text is the row itself.</summary>
+    static GameObject TextRow(string name)
+    {
+        GameObject row = EngineLoop.Prefab(name);
+        TextItem item = row.AddComponent<TextItem>();
+        item.textItem = row.AddComponent<Text>();
+        return row;
+    }
+
+    static void CharacterSelectionScene()
+    {
+        CharacterSelectionMenu menu = Script<CharacterSelectionMenu>("CharacterSelectionMenu");
+        menu.characterItemPrefab = TextRow("characterItem");
+        Fill(menu);
+        Label(menu.loadingPanel, "loading");
+        menu.loadingPanel.SetActive(false);
+        ModalPanel();
+    }
+
+    static void CharacterCreationScene()
+    {
+        CharacterCreation creation = Script<CharacterCreation>("CharacterCreation");
+        Fill(creation, null, "raceCanvas", "statsCanvas", "nameCanvas", "welcomeCanvas", "popupCanvas", "loadingPanel", "allCanvas");
+        Fill(creation, creation.raceCanvas.transform, "raceSelection", "raceHeading", "raceDescription");
+        Fill(creation, creation.statsCanvas.transform, "statsStr", "statsDex", "statsCon", "statsInt", "statsWis", "statsCha", "statsPoints");
+        Fill(creation, creation.nameCanvas.transform, "genderSelection", "characterName");
+        Fill(creation, creation.welcomeCanvas.transform, "welcomePageDescription");
+        Fill(creation, creation.popupCanvas.transform, "popupText");
+
+        Dropdown races = creation.raceSelection.AddComponent<Dropdown>();
+        foreach (string race in new[] { "Human", "Elf", "Dwarf", "Halfling", "Gnome" })
+            races.options.Add(new Dropdown.OptionData(race));
+        races.onValueChanged.AddListener(creation.RaceInfo);
+
+        foreach (string gender in new[] { "Male", "Female" })
+        {
+            Toggle toggle = Child(creation.genderSelection.transform, gender).AddComponent<Toggle>();
+            toggle.group = creation.genderSelection;
+            toggle.isOn = gender == "Male";
+        }
+        Label(creation.loadingPanel, "loading");
+        creation.loadingPanel.SetActive(false);
     }
 
     static void SignInScene()

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Parse;
 
 /// <summary>
 /// Game-wide settings and rules, kept across scenes as a singleton. It lives in the first scene,
@@ -18,6 +19,7 @@ public class GameBoss : MonoBehaviour
     public static string sceneCreateAccount = "createaccount";
     public static string sceneForgotPassword = "forgotpassword";
     public static string sceneCharacterSelection = "characterselection";
+    public static string sceneCharacterCreation = "charactercreation";
     public static string sceneExplore = "explore";
     public static string sceneCombat = "combat";
 
@@ -161,6 +163,15 @@ public class GameBoss : MonoBehaviour
 
     void Start()
     {
+        ParseObject.RegisterSubclass<Character>();
+        ParseObject.RegisterSubclass<CharInventory>();
+        ParseObject.RegisterSubclass<CharAbility>();
+        ParseObject.RegisterSubclass<CharAward>();
+        ParseObject.RegisterSubclass<CharRecord>();
+        ParseObject.RegisterSubclass<CharDice>();
+        ParseObject.RegisterSubclass<GeoMob>();
+        ParseObject.RegisterSubclass<GeoTown>();
+
         StartCoroutine(LoadGame());
     }
 

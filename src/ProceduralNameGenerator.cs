@@ -12,6 +12,7 @@ public class ProceduralNameGenerator
 
     private int order;
     private Dictionary<string, List<char>> links = new Dictionary<string, List<char>>();
+    private HashSet<string> known = new HashSet<string>();
     private System.Random rnd = new System.Random();
 
     public ProceduralNameGenerator(string[] names) : this(names, 2)
@@ -30,6 +31,8 @@ public class ProceduralNameGenerator
                 continue;
             }
 
+            known.Add(name);
+
             // Each name is padded with start marks in front and an end mark behind.
             string padded = new string(start, order) + name + end;
             for (int i = 0; i + order < padded.Length; i++)
@@ -45,11 +48,13 @@ public class ProceduralNameGenerator
     }
 
     /// <summary>
-    /// A capitalized word between minLength and maxLength letters long. Gives up after many tries
-    /// and returns an empty string, as it also does when it learned no names.
+    /// A capitalized word between minLength and maxLength letters long, preferably one that is not
+    /// in the list. Gives up after many tries and returns an empty string, as it also does when it
+    /// learned no names.
     /// </summary>
     public string GenerateRandomWord(int minLength, int maxLength)
     {
+        string fallback = string.Empty;
         for (int attempt = 0; attempt < 1000 && links.Count > 0; attempt++)
         {
             string word = string.Empty;
@@ -69,9 +74,13 @@ public class ProceduralNameGenerator
 
             if (word.Length >= minLength && word.Length <= maxLength)
             {
-                return char.ToUpper(word[0]) + word.Substring(1);
+                fallback = char.ToUpper(word[0]) + word.Substring(1);
+                if (!known.Contains(word))
+                {
+                    return fallback;
+                }
             }
         }
-        return string.Empty;
+        return fallback;
     }
 }

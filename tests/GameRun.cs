@@ -40,6 +40,30 @@ public sealed class GameRun : IDisposable
         return Host.Lines.Skip(from).ToList();
     }
 
+    /// <summary>The stand-in backend's data file as it stands.</summary>
+    public Newtonsoft.Json.Linq.JObject Data
+    {
+        get { return Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Dir, "parse-data.json"))); }
+        set { File.WriteAllText(Path.Combine(Dir, "parse-data.json"), value.ToString()); }
+    }
+
+    /// <summary>Signs in with the seed account and waits for the character-selection scene.</summary>
+    public void SignIn()
+    {
+        Do("press MainScreen.SignInButton", "wait 0.1", "type SignIn.userName adventurer", "type SignIn.userPassword quest123",
+            "press SignIn.LogInAccount", "wait 0.1", "press ModalPanel.okButton", "wait 0.2");
+    }
+
+    /// <summary>From character selection: a new character with 15 in Str, Dex and Con, saved, then explore.</summary>
+    public void CreateCharacter(string name, string race)
+    {
+        Do("press CharacterSelectionMenu.NewCharacter", "wait 0.1", "choose CharacterCreation.raceSelection " + race, "press CharacterCreation.RaceNext");
+        foreach (string stat in new[] { "str", "dex", "con" })
+            for (int i = 0; i < 7; i++) Do("press CharacterCreation.StatChangeUp " + stat);
+        Do("press CharacterCreation.StatsNext", "type CharacterCreation.characterName " + name, "press CharacterCreation.Save",
+            "wait 0.1", "press CharacterCreation.Continue", "wait 0.2");
+    }
+
     public string ActiveScene { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }
 
     public void Dispose()

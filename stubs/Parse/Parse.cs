@@ -113,7 +113,13 @@ namespace Parse
         internal readonly Dictionary<string, object> data = new Dictionary<string, object>();
         readonly HashSet<string> dirtyKeys = new HashSet<string>();
 
-        public ParseObject() { ClassName = ClassNameOf(GetType()); }
+        /// <summary>As in the SDK, a subclass must be registered before it is used.</summary>
+        public ParseObject()
+        {
+            ClassName = ClassNameOf(GetType());
+            if (GetType() != typeof(ParseObject) && GetType() != typeof(ParseUser) && !subclasses.ContainsKey(ClassName))
+                throw new ArgumentException("Type " + GetType().Name + " is not registered as a ParseObject subclass");
+        }
 
         public string ClassName { get; internal set; }
         public string ObjectId { get; set; }
@@ -331,6 +337,11 @@ namespace Parse
         public ParseQuery<T> WhereEqualTo(string key, object value)
         {
             return new ParseQuery<T>(this, row => row[key] != null && ParseObject.SameValue(ParseObject.Decode(row[key]), value));
+        }
+
+        public ParseQuery<T> WhereNotEqualTo(string key, object value)
+        {
+            return new ParseQuery<T>(this, row => row[key] == null || !ParseObject.SameValue(ParseObject.Decode(row[key]), value));
         }
 
         List<T> Run()

@@ -84,15 +84,41 @@ namespace UnityEngine.UI
             public string text { get; set; }
         }
 
-        public int value { get; set; }
+        int selected;
+
+        /// <summary>A change of the picked option calls onValueChanged, which the scene wires.</summary>
+        public int value
+        {
+            get { return selected; }
+            set
+            {
+                if (selected == value) return;
+                selected = value;
+                onValueChanged.Invoke();
+            }
+        }
+
         public List<OptionData> options { get; set; } = new List<OptionData>();
+        public Events.UnityEvent onValueChanged { get; set; } = new Events.UnityEvent();
     }
 
     public class Toggle : Selectable
     {
         ToggleGroup toggleGroup;
+        bool on;
 
-        public bool isOn { get; set; }
+        /// <summary>Turning one toggle of a group on turns the others off.</summary>
+        public bool isOn
+        {
+            get { return on; }
+            set
+            {
+                on = value;
+                if (value && toggleGroup != null)
+                    foreach (Toggle other in toggleGroup.toggles.ToList())
+                        if (other != this) other.on = false;
+            }
+        }
 
         public ToggleGroup group
         {
