@@ -20,7 +20,7 @@ public class Host
     public readonly List<string> Lines = new List<string>();
     readonly TextWriter output;
 
-    public Host(string parseDataFile, string persistentDataPath, TextWriter output)
+    public Host(string parseDataFile, string persistentDataPath, TextWriter output, float latitude = 51.5007f, float longitude = -0.1246f)
     {
         this.output = output;
         ResetStatics(typeof(GameBoss).Assembly);
@@ -28,6 +28,7 @@ public class Host
         EngineLoop.Output = Print;
         ParseServer.Start(parseDataFile);
         Application.persistentDataPath = persistentDataPath;
+        Input.location.SetPosition(latitude, longitude);
         Scenes.Register();
         SceneManager.LoadScene("boot");
     }
@@ -83,6 +84,8 @@ public class Host
                 case "press": EngineLoop.RunOnMain(() => Press(rest)); break;
                 case "type": EngineLoop.RunOnMain(() => TypeText(rest)); break;
                 case "choose": EngineLoop.RunOnMain(() => Choose(rest)); break;
+                case "tap": EngineLoop.RunOnMain(() => Tap(rest)); Frame(FrameTime); break;
+                case "gps": Gps(rest); break;
                 default: Print("unknown command: " + words[0]); break;
             }
         }
@@ -104,6 +107,12 @@ public class Host
     void Show(GameObject go, string path)
     {
         if (!go.activeSelf) return;
+        if (go.tag == "mob" || go.tag == "npc" || go.tag == "treasure" || go.tag == "town")
+        {
+            bool seen = go.GetComponentsInChildren<MeshRenderer>().Any(r => r.enabled);
+            Print("[" + go.tag + "] " + go.name + " at " + go.transform.position + (seen ? "" : " (not seen)"));
+            return;
+        }
         foreach (Component c in go.GetComponents<Component>())
         {
             if (c is Text text) Print(path + ": " + text.text);
@@ -189,6 +198,21 @@ public class Host
         Toggle toggle = group?.GetComponentsInChildren<Toggle>().FirstOrDefault(t => t.group == group && t.name == text);
         if (toggle == null) throw new ArgumentException("no toggle " + text);
         toggle.isOn = true;
+    }
+
+    /// <summary>Touches the world object of that name where the camera shows it.</summary>
+    void Tap(string name)
+    {
+        GameObject target = GameObject.Find(name);
+        if (target == null) throw new ArgumentException("no object " + name);
+        Vector3 screen = Camera.main.WorldToScreenPoint(target.transform.position);
+        Input.touches = new[] { new Touch { position = new Vector2(screen.x, screen.y), phase = TouchPhase.Began } };
+    }
+
+    void Gps(string spec)
+    {
+        string[] parts = spec.Split(' ');
+        Input.location.SetPosition(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture));
     }
 
     void TypeText(string spec)

@@ -15,7 +15,7 @@ public static class Program
     {
         JObject settings = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "settings.json")));
         Host host = new Host(Path.GetFullPath((string)settings["parseDataFile"]),
-            Path.GetFullPath((string)settings["persistentDataPath"]), Console.Out);
+            Path.GetFullPath((string)settings["persistentDataPath"]), Console.Out, (float)settings["latitude"], (float)settings["longitude"]);
 
         BlockingCollection<string> commands = new BlockingCollection<string>();
         new Thread(() =>

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// What the editor's scene files hold: each scene's objects, their scripts and the UI objects
 /// their fields point at.
 /// </summary>
-public static class Scenes
+public static partial class Scenes
 {
     public static void Register()
     {
@@ -18,7 +18,7 @@ public static class Scenes
         EngineLoop.RegisterScene(GameBoss.sceneForgotPassword, () => { });
         EngineLoop.RegisterScene(GameBoss.sceneCharacterSelection, CharacterSelectionScene);
         EngineLoop.RegisterScene(GameBoss.sceneCharacterCreation, CharacterCreationScene);
-        EngineLoop.RegisterScene(GameBoss.sceneExplore, () => { });
+        EngineLoop.RegisterScene(GameBoss.sceneExplore, ExploreScene);
     }
 
     static T Script<T>(string name) where T : Component

@@ -1,11 +1,34 @@
 using UnityEngine;
 
 /// <summary>
-/// Dresses the Player's model as chm.avatar says and hands the model to MrAnimator.
+/// Dresses the Player's model as chm.avatar says (body material, hair, and ears for elves) and
+/// hands the model to MrAnimator.
 /// </summary>
 public class AvatarManager : MonoBehaviour
 {
+    public GameObject playerModel;
+    public MeshRenderer bodyRenderer;
+    public MeshRenderer hairRenderer;
+    public MeshRenderer earsRenderer;
+
     private static bool animatorSet = false;
+
+    void Start()
+    {
+        CharAvatar avatar = chm.avatar;
+        if (avatar != null)
+        {
+            bodyRenderer.material = Resources.Load<Material>(avatar.baseMaterial);
+            hairRenderer.material = Resources.Load<Material>(avatar.hair);
+            earsRenderer.gameObject.SetActive(!string.IsNullOrEmpty(avatar.ears));
+            if (!string.IsNullOrEmpty(avatar.ears))
+            {
+                earsRenderer.material = Resources.Load<Material>(avatar.ears);
+            }
+        }
+
+        MrAnimator.SetPlayerModel(playerModel);
+    }
 
     public static void UpdateAnimatorSet(bool isSet)
     {

@@ -172,6 +172,8 @@ public class GameBoss : MonoBehaviour
         ParseObject.RegisterSubclass<GeoMob>();
         ParseObject.RegisterSubclass<GeoTown>();
 
+        Input.location.Start();
+
         StartCoroutine(LoadGame());
     }
 
@@ -273,7 +275,62 @@ public class GameBoss : MonoBehaviour
         return "dusk";
     }
 
-    public void CheckForRecovery() { throw new System.NotImplementedException("Explore"); }
+    /// <summary>
+    /// Hit points come back each recoveryInterval: while resting, counted from the later of the rest
+    /// start and the last recovery, and while recovering in the open from the last recovery. An
+    /// unconscious character comes round with 1 HP once unconRecoveryTime has passed. With full HP
+    /// the recovery clock just follows the time, so a later wound starts a fresh interval.
+    /// </summary>
+    public void CheckForRecovery()
+    {
+        Character pc = chm.pc;
+        System.DateTime now = System.DateTime.UtcNow;
+        bool recovered = false;
+
+        if (pc.charStatus == "uncon")
+        {
+            if (System.DateTime.Parse(pc.charStatusStartTime).AddMinutes(unconRecoveryTime) <= now)
+            {
+                pc.charStatus = "normal";
+                pc.charStatusStartTime = now.ToString();
+                pc.charLastRecoveryTime = now.ToString();
+                if (pc.currentHP < 1)
+                {
+                    pc.currentHP = 1;
+                }
+                recovered = true;
+            }
+        }
+        else if (pc.currentHP < pc.maxHP)
+        {
+            bool resting = pc.charStatus == "restopen" || pc.charStatus == "restinn";
+            System.DateTime from = System.DateTime.Parse(pc.charLastRecoveryTime);
+            if (resting && System.DateTime.Parse(pc.charStatusStartTime) > from)
+            {
+                from = System.DateTime.Parse(pc.charStatusStartTime);
+            }
+
+            int intervals = (int)((now - from).TotalMinutes / recoveryInterval);
+            if (intervals > 0)
+            {
+                int perInterval = pc.charStatus == "restinn" ? 4 : resting ? 2 : 1;
+                pc.currentHP = System.Math.Min(pc.maxHP, pc.currentHP + intervals * perInterval);
+                pc.charLastRecoveryTime = from.AddMinutes(intervals * recoveryInterval).ToString();
+                recovered = true;
+            }
+        }
+        else
+        {
+            pc.charLastRecoveryTime = now.ToString();
+        }
+
+        if (recovered)
+        {
+            if (deepDebug)
+                Debug.Log("[GameBoss] Recovery: " + pc.charStatus + ", HP " + pc.currentHP + "/" + pc.maxHP);
+            chm.instance.SaveChar();
+        }
+    }
 
     public int SpellsKnown() { throw new System.NotImplementedException("Character screens"); }
     public int CantripsKnown() { throw new System.NotImplementedException("Character screens"); }

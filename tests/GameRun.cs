@@ -64,6 +64,36 @@ public sealed class GameRun : IDisposable
             "wait 0.1", "press CharacterCreation.Continue", "wait 0.2");
     }
 
+    /// <summary>Signs in, creates a character and waits in explore until the first spawn round is placed.</summary>
+    public void EnterExplore(string name = "Aldo", string race = "Human")
+    {
+        SignIn();
+        CreateCharacter(name, race);
+        Do("wait 3.5");
+        WaitForSpawns();
+    }
+
+    /// <summary>Lets time pass until the spawn round under way is placed.</summary>
+    public void WaitForSpawns()
+    {
+        Do("wait 0.5");
+        for (int i = 0; i < 240 && (!SpawnController.RMSRun || SpawnController.GetSpawnRunning()); i++) Host.Wait(0.5f);
+    }
+
+    /// <summary>The stored rows of a backend class.</summary>
+    public List<Newtonsoft.Json.Linq.JObject> Rows(string className)
+    {
+        Newtonsoft.Json.Linq.JObject table = Data[className] as Newtonsoft.Json.Linq.JObject;
+        return table == null ? new List<Newtonsoft.Json.Linq.JObject>()
+            : table.Properties().Select(p => { Newtonsoft.Json.Linq.JObject row = (Newtonsoft.Json.Linq.JObject)p.Value; row["objectId"] = p.Name; return row; }).ToList();
+    }
+
+    /// <summary>Moves the device onto a stored row's location and lets the map follow.</summary>
+    public void GoTo(Newtonsoft.Json.Linq.JObject row)
+    {
+        Do("gps " + (double)row["location"]["latitude"] + " " + (double)row["location"]["longitude"], "wait 0.5");
+    }
+
     public string ActiveScene { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }
 
     public void Dispose()

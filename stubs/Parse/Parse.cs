@@ -40,6 +40,25 @@ namespace Parse
         public ParseGeoPoint(double latitude, double longitude) { Latitude = latitude; Longitude = longitude; }
         public double Latitude { get; set; }
         public double Longitude { get; set; }
+
+        /// <summary>The great-circle distance.</summary>
+        public ParseGeoDistance DistanceTo(ParseGeoPoint point)
+        {
+            double d2r = Math.PI / 180, dLat = (point.Latitude - Latitude) * d2r, dLon = (point.Longitude - Longitude) * d2r;
+            double a = Math.Pow(Math.Sin(dLat / 2), 2) + Math.Cos(Latitude * d2r) * Math.Cos(point.Latitude * d2r) * Math.Pow(Math.Sin(dLon / 2), 2);
+            return new ParseGeoDistance(2 * Math.Asin(Math.Min(1, Math.Sqrt(a))));
+        }
+    }
+
+    public struct ParseGeoDistance
+    {
+        const double EarthMeanRadiusKilometers = 6371.0, EarthMeanRadiusMiles = 3958.8;
+
+        public ParseGeoDistance(double radians) { Radians = radians; }
+        public double Radians { get; private set; }
+        public double Kilometers { get { return Radians * EarthMeanRadiusKilometers; } }
+        public static ParseGeoDistance FromKilometers(double kilometers) { return new ParseGeoDistance(kilometers / EarthMeanRadiusKilometers); }
+        public static ParseGeoDistance FromMiles(double miles) { return new ParseGeoDistance(miles / EarthMeanRadiusMiles); }
     }
 
     /// <summary>The stand-in server: one JSON file of rows by class name and objectId.</summary>
@@ -337,6 +356,12 @@ namespace Parse
         public ParseQuery<T> WhereEqualTo(string key, object value)
         {
             return new ParseQuery<T>(this, row => row[key] != null && ParseObject.SameValue(ParseObject.Decode(row[key]), value));
+        }
+
+        /// <summary>Rows whose geo point under the key lies within that distance of the point.</summary>
+        public ParseQuery<T> WhereWithinDistance(string key, ParseGeoPoint point, ParseGeoDistance maxDistance)
+        {
+            return new ParseQuery<T>(this, row => ParseObject.Decode(row[key] ?? JValue.CreateNull()) is ParseGeoPoint g && g.DistanceTo(point).Radians <= maxDistance.Radians);
         }
 
         public ParseQuery<T> WhereNotEqualTo(string key, object value)

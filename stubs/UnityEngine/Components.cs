@@ -3,6 +3,7 @@
 // whose position the host sets (a GPS device stand-in), touches and mouse clicks the host
 // injects, and Handheld.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -14,6 +15,42 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled { get; set; } = true;
+        public Material material { get; set; }
+    }
+
+    /// <summary>A plain top-down camera: a screen point is the ground point under it, at pixelsPerUnit.</summary>
+    public class Camera : Behaviour
+    {
+        static Camera mainCamera;
+
+        public float pixelsPerUnit = 2f;
+        public Vector2 screenCenter = new Vector2(540, 960);
+
+        /// <summary>The enabled camera tagged MainCamera.</summary>
+        public static Camera main
+        {
+            get
+            {
+                if (!mainCamera || !mainCamera.isActiveAndEnabled)
+                    mainCamera = EngineLoop.SceneObjects().Where(go => go.activeInHierarchy && go.tag == "MainCamera")
+                        .Select(go => go.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
+                return mainCamera;
+            }
+            internal set { mainCamera = value; }
+        }
+
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 d = position - transform.position;
+            return new Vector3(screenCenter.x + d.x * pixelsPerUnit, screenCenter.y + d.z * pixelsPerUnit, transform.position.y - position.y);
+        }
+
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            Vector3 ground = new Vector3(transform.position.x + (position.x - screenCenter.x) / pixelsPerUnit, transform.position.y,
+                transform.position.z + (position.y - screenCenter.y) / pixelsPerUnit);
+            return new Ray(ground, new Vector3(0, -1, 0));
+        }
     }
 
     public class MeshRenderer : Renderer { }
@@ -98,6 +135,13 @@ namespace UnityEngine
         public static readonly HashSet<int> mouseButtonsDown = new HashSet<int>();
 
         public static bool GetMouseButtonDown(int button) { return mouseButtonsDown.Contains(button); }
+
+        /// <summary>A touch or click lasts one frame.</summary>
+        internal static void EndFrame()
+        {
+            touches = new Touch[0];
+            mouseButtonsDown.Clear();
+        }
     }
 
     public static class Handheld

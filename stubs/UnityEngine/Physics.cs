@@ -5,6 +5,8 @@ using System.Linq;
 
 namespace UnityEngine
 {
+    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+
     public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
 
     public struct LayerMask
@@ -12,6 +14,13 @@ namespace UnityEngine
         public int value { get; set; }
         public static implicit operator LayerMask(int intVal) { return new LayerMask { value = intVal }; }
         public static implicit operator int(LayerMask mask) { return mask.value; }
+    }
+
+    public struct Ray
+    {
+        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction; }
+        public Vector3 origin { get; set; }
+        public Vector3 direction { get; set; }
     }
 
     public struct RaycastHit
@@ -35,10 +44,8 @@ namespace UnityEngine
 
         internal static float Scale(Transform t)
         {
-            float s = 1;
-            for (; t != null; t = t.parent)
-                s *= Mathf.Max(Mathf.Abs(t.localScale.x), Mathf.Max(Mathf.Abs(t.localScale.y), Mathf.Abs(t.localScale.z)));
-            return s;
+            Vector3 s = t.LossyScale;
+            return Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
         }
 
         internal bool Overlaps(Collider other)
@@ -81,7 +88,14 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = new Vector3(1, 1, 1);
 
-        Vector3 Half { get { return size * (0.5f * Scale(transform)); } }
+        Vector3 Half
+        {
+            get
+            {
+                Vector3 s = transform.LossyScale;
+                return new Vector3(size.x * Mathf.Abs(s.x), size.y * Mathf.Abs(s.y), size.z * Mathf.Abs(s.z)) * 0.5f;
+            }
+        }
         internal override Vector3 Min { get { return transform.position + center - Half; } }
         internal override Vector3 Max { get { return transform.position + center + Half; } }
 
@@ -117,6 +131,50 @@ namespace UnityEngine
 
     public static class Physics
     {
+        static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
+        {
+            return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction == QueryTriggerInteraction.Ignore);
+        }
+
+        /// <summary>
+        /// Trigger enter and exit between overlapping colliders, at least one of them a trigger;
+        /// colliders of one hierarchy (one body) do not meet.
+        /// </summary>
+        internal static void Simulate(float deltaTime)
+        {
+            PhysicsWorld.Step(deltaTime);
+            List<Collider> all = Colliders().ToList();
+            HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
+            for (int i = 0; i < all.Count; i++)
+                for (int j = i + 1; j < all.Count; j++)
+                {
+                    Collider a = all[i], b = all[j];
+                    if ((a.isTrigger || b.isTrigger) && a.transform.root != b.transform.root && a.Overlaps(b)) now.Add((a, b));
+                }
+            foreach ((Collider a, Collider b) in now.Where(p => !touching.Contains(p)).ToList())
+            {
+                Tell(a.gameObject, "OnTriggerEnter", b);
+                Tell(b.gameObject, "OnTriggerEnter", a);
+            }
+            foreach ((Collider a, Collider b) in touching.Where(p => !now.Contains(p) && p.Item1.Live && p.Item2.Live).ToList())
+            {
+                Tell(a.gameObject, "OnTriggerExit", b);
+                Tell(b.gameObject, "OnTriggerExit", a);
+            }
+            touching.Clear();
+            touching.UnionWith(now);
+        }
+
+        internal static void Reset() { touching.Clear(); }
+
+        internal static void Tell(GameObject go, string message, params object[] args)
+        {
+            foreach (MonoBehaviour script in go.GetComponents<MonoBehaviour>())
+                if (script.started || script.awoken) EngineLoop.Send(script, message, args);
+        }
+
         internal static IEnumerable<Collider> Colliders()
         {
             return EngineLoop.SceneObjects().SelectMany(go => go.GetComponents<Collider>()).Where(c => c.Live).ToList();
@@ -130,11 +188,16 @@ namespace UnityEngine
         /// <summary>The nearest collider the ray enters; one it starts inside is not hit.</summary>
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
+            return Raycast(origin, direction, out hitInfo, maxDistance, layerMask, false);
+        }
+
+        static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, bool ignoreTriggers)
+        {
             hitInfo = new RaycastHit();
             Vector3 dir = direction * (1 / direction.magnitude);
             float best = maxDistance;
             foreach (Collider c in Colliders())
-                if (c.RayHit(origin, dir, out float d) && d <= best)
+                if (!(ignoreTriggers && c.isTrigger) && c.RayHit(origin, dir, out float d) && d <= best)
                 {
                     best = d;
                     hitInfo = new RaycastHit { collider = c, distance = d, point = origin + dir * d };

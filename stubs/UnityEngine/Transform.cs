@@ -24,10 +24,27 @@ namespace UnityEngine
             if (newParent != null) newParent.children.Add(this);
         }
 
+        /// <summary>The parent's position plus the local offset, turned and scaled as the parent is.</summary>
         public Vector3 position
         {
-            get { return parentTransform == null ? localPosition : parentTransform.position + localPosition; }
-            set { localPosition = parentTransform == null ? value : value - parentTransform.position; }
+            get { return parentTransform == null ? localPosition : parentTransform.position + parentTransform.WorldRotation * Scaled(localPosition, parentTransform.LossyScale, false); }
+            set
+            {
+                if (parentTransform == null) { localPosition = value; return; }
+                Quaternion r = parentTransform.WorldRotation;
+                Vector3 d = new Quaternion(-r.x, -r.y, -r.z, r.w) * (value - parentTransform.position);
+                localPosition = Scaled(d, parentTransform.LossyScale, true);
+            }
+        }
+
+        internal Quaternion WorldRotation { get { return parentTransform == null ? rotation : parentTransform.WorldRotation * rotation; } }
+
+        internal Vector3 LossyScale { get { return parentTransform == null ? localScale : Scaled(localScale, parentTransform.LossyScale, false); } }
+
+        static Vector3 Scaled(Vector3 v, Vector3 s, bool divide)
+        {
+            return divide ? new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z)
+                : new Vector3(v.x * s.x, v.y * s.y, v.z * s.z);
         }
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value.x, value.y, value.z); } }

@@ -1,0 +1,255 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Mapbox.Unity.Utilities;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ExploreTests
+{
+    static string PopupText(GameRun game)
+    {
+        return game.Show().FirstOrDefault(l => l.StartsWith("ExploreManager/popupCanvas/popupText: "))?.Substring(38);
+    }
+
+    static List<JObject> Geo(GameRun game, string type)
+    {
+        return game.Rows("GeoMob").Where(r => (string)r["itemType"] == type).ToList();
+    }
+
+    [Fact]
+    public void EnteringExploreCentresTheMapAndShowsTheStatus()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.SignIn();
+            game.CreateCharacter("Aldo", "Human");
+            game.Do("wait 0.5");
+            Assert.Contains("ExploreManager/loadingPanel/panelText: loading map...", game.Show());
+            Assert.True(SpawnMob2.instance.CheckSpawnReady());
+            Assert.True(GameBoss.mapScale > 0);
+            Mapbox.Utils.Vector2d centre = Conversions.LatLonToMeters(Input.location.lastData.latitude, Input.location.lastData.longitude);
+            Assert.Equal(centre.x, UnityEngine.Object.FindObjectOfType<Mapbox.Unity.Map.AbstractMap>().CenterMercator.x, 3);
+
+            game.Do("wait 3");
+            List<string> screen = game.Show();
+            Assert.DoesNotContain("ExploreManager/loadingPanel/panelText: loading map...", screen);
+            Assert.Contains("[slider] ExploreManager/hudCanvas/playerHealth: 100", screen);
+            Assert.Contains("[slider] ExploreManager/hudCanvas/playerXPtoLevel: 0", screen);
+            Assert.Contains(screen, l => l.StartsWith("ExploreManager/hudCanvas/devInfoBox: Nearby creatures: "));
+        }
+    }
+
+    [Fact]
+    public void SpawnRoundsPlaceStoreAndComeBack()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.EnterExplore();
+            Assert.Equal(GameBoss.randomMobSpawnCount, Geo(game, "mob").Count);
+            Assert.Equal(new[] { "merchant", "wizard" }, Geo(game, "npc").Select(r => (string)r["itemShortName"]));
+            Assert.Single(game.Rows("GeoTown"));
+            Assert.True(Geo(game, "mob").Count(r => (string)r["itemShortName"] == "twisted sapling" || (string)r["itemShortName"] == "dragon kin") >= 2);
+            List<string> placed = game.Rows("GeoMob").Select(r => (string)r["objectId"]).ToList();
+            Assert.All(placed, id => Assert.NotNull(GameObject.Find(id)));
+
+            game.Restart();
+            game.SignIn();
+            game.Do("press CharacterSelectionMenu.SelectCharacter 1", "wait 3.5");
+            game.WaitForSpawns();
+            Assert.Equal(placed.Count, game.Rows("GeoMob").Count);
+            Assert.Single(game.Rows("GeoTown"));
+            Assert.All(placed, id => Assert.NotNull(GameObject.Find(id)));
+            Assert.NotNull(GameObject.Find((string)game.Rows("GeoTown")[0]["objectId"]));
+
+            game.Do("gps 51.5107 -0.1246");
+            game.WaitForSpawns();
+            List<JObject> mobs = Geo(game, "mob");
+            Assert.True(mobs.Count > placed.Count);
+            Assert.Contains(mobs, r => (double)r["itemLat"] > 51.508);
+        }
+    }
+
+    [Fact]
+    public void TappingWorldObjectsShowsTheirPopups()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.EnterExplore();
+            JObject near = Geo(game, "mob").First(r => (string)r["itemShortName"] == "twisted sapling" || (string)r["itemShortName"] == "dragon kin");
+            game.Do("tap " + near["objectId"], "wait 0.1");
+            Assert.Equal("You encounter a creature. It looks like a fair fight.", PopupText(game));
+            List<string> screen = game.Show();
+            Assert.Contains("[button] ExploreManager/popupCanvas/fightButton", screen);
+            Assert.Contains("[button] ExploreManager/popupCanvas/leaveButton", screen);
+            game.Do("press ExploreManager.PopUpLeave");
+            Assert.Null(PopupText(game));
+
+            JObject merchant = Geo(game, "npc").First(r => (string)r["itemShortName"] == "merchant");
+            game.Do("tap " + merchant["objectId"], "wait 0.1");
+            Assert.Equal("That camp is too far away. Move closer.", PopupText(game));
+            game.Do("press ExploreManager.PopUpOK");
+            game.GoTo(merchant);
+            game.Do("tap " + merchant["objectId"], "wait 0.1");
+            Assert.Equal("You come upon a camp.", PopupText(game));
+            Assert.Contains("ExploreManager/popupCanvas/exploreButton/exploreButtonText: Investigate", game.Show());
+            game.Do("press ExploreManager.PopUpLeave");
+
+            JObject town = game.Rows("GeoTown")[0];
+            game.GoTo(town);
+            game.Do("tap " + town["objectId"], "wait 0.1");
+            Assert.Equal("You arrive at the gates of a town.", PopupText(game));
+            game.Do("press ExploreManager.PopUpLeave");
+
+            game.Do("press ExploreManager.RestInOpen", "press ExploreManager.PopUpOK", "tap " + town["objectId"], "wait 0.1");
+            Assert.Equal("You arrive at the gates of a town.", PopupText(game));
+            game.Do("press ExploreManager.PopUpLeave");
+            string far = (string)Geo(game, "mob").OrderBy(r => Math.Abs((double)r["itemLat"] - (double)town["townLat"]) + Math.Abs((double)r["itemLon"] - (double)town["townLon"])).First()["objectId"];
+            chm.pc.charStatus = "uncon";
+            game.Do("tap " + far, "wait 0.1");
+            Assert.Equal("You are unconscious and can't do that right now.", PopupText(game));
+        }
+    }
+
+    [Fact]
+    public void RestingRefusesAFightAndUnconsciousRefusesEverything()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.EnterExplore();
+            JObject near = Geo(game, "mob").First(r => (string)r["itemShortName"] == "twisted sapling" || (string)r["itemShortName"] == "dragon kin");
+            game.Do("press ExploreManager.RestInOpen");
+            Assert.Equal("You make camp and rest.", PopupText(game));
+            game.Do("press ExploreManager.PopUpOK", "tap " + near["objectId"], "wait 0.1");
+            Assert.Equal("You are resting. Stop resting first.", PopupText(game));
+            game.Do("press ExploreManager.PopUpOK", "press ExploreManager.StopResting");
+            Assert.Equal("You break camp and stand ready.", PopupText(game));
+        }
+    }
+
+    [Fact]
+    public void OpeningTreasureRewardsAndRemovesIt()
+    {
+        using (GameRun game = new GameRun())
+        {
+            GameBoss.treasureChance = 100;
+            game.EnterExplore();
+            JObject chest = Geo(game, "treasure").Single();
+            int gold = chm.pc.charGold;
+            int items = chm.inv.Sum(i => i.itemCount);
+            game.GoTo(chest);
+            game.Do("tap " + chest["objectId"], "wait 0.1");
+            Assert.Equal("You found a treasure chest!", PopupText(game));
+            Assert.Contains("ExploreManager/popupCanvas/exploreButton/exploreButtonText: Open", game.Show());
+            game.Do("press ExploreManager.PopUpExplore", "wait 0.5");
+
+            Assert.True(chm.pc.charGold > gold || chm.inv.Sum(i => i.itemCount) > items);
+            Assert.Equal(1, chm.record.totalTreasureFound);
+            Assert.Null(GameObject.Find((string)chest["objectId"]));
+            Assert.Equal("inactive", (string)Geo(game, "treasure").Single()["itemStatus"]);
+            Assert.Equal(1, (int)game.Rows("CharRecord").Single()["totalTreasureFound"]);
+            Assert.Contains("NotifyManager/bigNotifyCanvas/notifyBigMessage(Clone)/notifyTitle: Treasure!", game.Show());
+        }
+    }
+
+    [Fact]
+    public void RestAndRecoveryOverTime()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.EnterExplore();
+            chm.pc.currentHP = 1;
+            game.Do("press ExploreManager.RestInOpen", "press ExploreManager.PopUpOK", "wait 0.1");
+            List<string> screen = game.Show();
+            Assert.Contains("ExploreManager/hudCanvas/timerArea/timerText: Resting", screen);
+            Assert.Contains(screen, l => l.StartsWith("ExploreManager/hudCanvas/timerArea/timerTime: 0"));
+
+            chm.pc.charStatusStartTime = DateTime.UtcNow.AddMinutes(-GameBoss.recoveryInterval * 2 - 1).ToString();
+            chm.pc.charLastRecoveryTime = chm.pc.charStatusStartTime;
+            game.Do("press ExploreManager.StopResting");
+            Assert.Equal(5, chm.pc.currentHP);
+            Assert.Equal("normal", chm.pc.charStatus);
+
+            chm.pc.charLastRecoveryTime = DateTime.UtcNow.AddMinutes(-GameBoss.recoveryInterval - 1).ToString();
+            GameBoss.instance.CheckForRecovery();
+            Assert.Equal(6, chm.pc.currentHP);
+            game.Do("wait 0.1");
+            Assert.Contains("ExploreManager/hudCanvas/timerArea/timerText: Recovering", game.Show());
+
+            chm.pc.charStatus = "uncon";
+            chm.pc.currentHP = 0;
+            chm.pc.charStatusStartTime = DateTime.UtcNow.AddMinutes(-GameBoss.unconRecoveryTime + 1).ToString();
+            GameBoss.instance.CheckForRecovery();
+            Assert.Equal("uncon", chm.pc.charStatus);
+            chm.pc.charStatusStartTime = DateTime.UtcNow.AddMinutes(-GameBoss.unconRecoveryTime - 1).ToString();
+            GameBoss.instance.CheckForRecovery();
+            Assert.Equal("normal", chm.pc.charStatus);
+            Assert.Equal(1, chm.pc.currentHP);
+        }
+    }
+
+    [Fact]
+    public void NotificationQueueShowsBigFirstThenAtMostThree()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.EnterExplore();
+            for (int i = 1; i <= 4; i++) NotifyManager.instance.AddNotificationButton("Note " + i, "message " + i, GameBoss.motdNotifyIcon);
+            NotifyManager.instance.AddBigNotification("Achievement Unlocked", "big", GameBoss.levelupNotifyIcon);
+            game.Do("wait 0.1");
+            List<string> screen = game.Show();
+            Assert.Contains("NotifyManager/bigNotifyCanvas/notifyBigMessage(Clone)/notifyTitle: Achievement Unlocked", screen);
+            Assert.DoesNotContain(screen, l => l.Contains("Note 1"));
+
+            game.Do("press Notification.AchievementClick", "wait 0.1");
+            screen = game.Show();
+            Assert.Equal(3, screen.Count(l => l.Contains("notifyTitle: Note ")));
+            Assert.True(UnityEngine.Object.FindObjectOfType<Animator>().GetBool("Clapping"));
+
+            GameBoss.notifyTimeoutSec = 0;
+            NotifyManager.instance.AddNotification("Short", "gone soon", GameBoss.motdNotifyIcon);
+            game.Do("press Notification.JustClose", "wait 0.1");
+            System.Threading.Thread.Sleep(1100);
+            game.Do("wait 0.1");
+            Assert.Equal(3, game.Show().Count(l => l.Contains("notifyTitle: ")));
+        }
+    }
+
+    [Fact]
+    public void ObjectsShowAsThePlayerNearsThem()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.EnterExplore();
+            List<string> screen = game.Show();
+            Assert.Contains(screen, l => l.StartsWith("[mob] ") && !l.EndsWith("(not seen)"));
+            Assert.Contains(game.Host.Lines, l => l == "[Audio] sfxSource plays Sounds/objectFound");
+            JObject merchant = Geo(game, "npc").First(r => (string)r["itemShortName"] == "merchant");
+            game.GoTo(merchant);
+            GameObject camp = GameObject.Find((string)merchant["objectId"]);
+            Assert.True(camp.GetComponentInChildren<MeshRenderer>().enabled);
+            Assert.Equal(GameBoss.instance.GetTimeOfDay() == "night", camp.GetComponentInChildren<Light>().enabled);
+            game.Do("gps 51.53 -0.1246", "wait 0.5");
+            Assert.False(camp.GetComponentInChildren<MeshRenderer>().enabled);
+        }
+    }
+
+    [Fact]
+    public void SkyGpsReadoutAndCameraSwipe()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.EnterExplore();
+            int hour = DateTime.Now.Hour;
+            string band = hour < 6 || hour >= 22 ? "night" : hour < 9 ? "dawn" : hour >= 18 ? "dusk" : "day";
+            Assert.Equal("Skyboxes/" + band, RenderSettings.skybox.name);
+            Assert.Contains(game.Show(), l => l.Contains("Location Status: Running") && l.Contains("Last Lat: 51.5007"));
+
+            Vector3 before = Camera.main.transform.position;
+            Input.touches = new[] { new Touch { phase = TouchPhase.Moved, deltaPosition = new Vector2(-20, 0) } };
+            game.Do("wait 0.2");
+            Assert.NotEqual(before.x, Camera.main.transform.position.x, 1);
+        }
+    }
+}
