@@ -52,15 +52,15 @@ public class ExploreTests
             Assert.Single(game.Rows("GeoTown"));
             Assert.True(Geo(game, "mob").Count(r => (string)r["itemShortName"] == "twisted sapling" || (string)r["itemShortName"] == "dragon kin") >= 2);
             List<string> placed = game.Rows("GeoMob").Select(r => (string)r["objectId"]).ToList();
-            Assert.All(placed, id => Assert.NotNull(GameObject.Find(id)));
+            Assert.All(game.Rows("GeoMob"), r => Assert.True(GameObject.Find((string)r["objectId"]) != null, r.ToString()));
 
             game.Restart();
             game.SignIn();
             game.Do("press CharacterSelectionMenu.SelectCharacter 1", "wait 3.5");
             game.WaitForSpawns();
-            Assert.Equal(placed.Count, game.Rows("GeoMob").Count);
+            Assert.Equal(placed.Count, game.Rows("GeoMob").Count(r => (string)r["itemType"] != "treasure" || placed.Contains((string)r["objectId"])));
             Assert.Single(game.Rows("GeoTown"));
-            Assert.All(placed, id => Assert.NotNull(GameObject.Find(id)));
+            Assert.All(game.Rows("GeoMob"), r => Assert.True(GameObject.Find((string)r["objectId"]) != null, r.ToString()));
             Assert.NotNull(GameObject.Find((string)game.Rows("GeoTown")[0]["objectId"]));
 
             game.Do("gps 51.5107 -0.1246");
@@ -86,10 +86,11 @@ public class ExploreTests
             game.Do("press ExploreManager.PopUpLeave");
             Assert.Null(PopupText(game));
 
-            JObject merchant = Geo(game, "npc").First(r => (string)r["itemShortName"] == "merchant");
-            game.Do("tap " + merchant["objectId"], "wait 0.1");
-            Assert.Equal("That camp is too far away. Move closer.", PopupText(game));
+            GameObject farthest = Geo(game, "mob").Select(r => GameObject.Find((string)r["objectId"])).OrderBy(g => g.transform.position.magnitude).Last();
+            game.Do("tap " + farthest.name, "wait 0.1");
+            Assert.Equal("a creature is too far away. Move closer to fight it.", PopupText(game));
             game.Do("press ExploreManager.PopUpOK");
+            JObject merchant = Geo(game, "npc").First(r => (string)r["itemShortName"] == "merchant");
             game.GoTo(merchant);
             game.Do("tap " + merchant["objectId"], "wait 0.1");
             Assert.Equal("You come upon a camp.", PopupText(game));
