@@ -30,6 +30,8 @@ public static partial class Scenes
     {
         ItemScreenItem screen = PrefabScript<ItemScreenItem>(name);
         screen.itemName.gameObject.AddComponent<ListItemData>();
+        Child(screen.itemAction1.transform, "label").AddComponent<Text>();
+        Child(screen.itemAction2.transform, "label").AddComponent<Text>();
         return screen.gameObject;
     }
 

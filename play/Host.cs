@@ -125,8 +125,29 @@ public class Host
         for (int i = 0; i < go.transform.childCount; i++)
         {
             GameObject child = go.transform.GetChild(i).gameObject;
-            Show(child, path + "/" + child.name);
+            Show(child, path + "/" + Step(child));
         }
+    }
+
+    /// <summary>A child's name in a path; among siblings of one name, numbered from 1 (name#2).</summary>
+    static string Step(GameObject child)
+    {
+        Transform parent = child.transform.parent;
+        if (parent == null) return child.name;
+        List<Transform> same = Enumerable.Range(0, parent.childCount).Select(parent.GetChild).Where(t => t.name == child.name).ToList();
+        return same.Count > 1 ? child.name + "#" + (same.IndexOf(child.transform) + 1) : child.name;
+    }
+
+    /// <summary>The active Button at that object path, as show prints it.</summary>
+    static Button ButtonAt(string path)
+    {
+        foreach (GameObject go in EngineLoop.SceneObjects().Where(g => g.activeInHierarchy && g.GetComponent<Button>() != null))
+        {
+            string full = Step(go);
+            for (Transform t = go.transform.parent; t != null; t = t.parent) full = Step(t.gameObject) + "/" + full;
+            if (full == path) return go.GetComponent<Button>();
+        }
+        throw new ArgumentException("no active button " + path);
     }
 
     /// <summary>The active component whose type has that name.</summary>
@@ -163,6 +184,11 @@ public class Host
     /// </summary>
     void Press(string spec)
     {
+        if (spec.Contains("/"))
+        {
+            ButtonAt(spec).onClick.Invoke();
+            return;
+        }
         string[] parts = spec.Split(new[] { ' ' }, 2);
         Component c = Target(parts[0], out string member);
         MethodInfo m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(x => x.Name == member);

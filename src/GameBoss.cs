@@ -335,17 +335,301 @@ public class GameBoss : MonoBehaviour
     public int SpellsKnown() { throw new System.NotImplementedException("Character screens"); }
     public int CantripsKnown() { throw new System.NotImplementedException("Character screens"); }
 
-    public int GetItemBuyPrice(string shortName) { throw new System.NotImplementedException("Items and trade"); }
-    public int GetItemSellPrice(string shortName) { throw new System.NotImplementedException("Items and trade"); }
-    public bool BuyItem(string shortName) { throw new System.NotImplementedException("Items and trade"); }
-    public bool SellItem(string shortName) { throw new System.NotImplementedException("Items and trade"); }
-    public bool UseShopItem(string shortName) { throw new System.NotImplementedException("Items and trade"); }
-    public bool ChangeArmor(string shortName) { throw new System.NotImplementedException("Items and trade"); }
-    public bool ChangeHandItem(string shortName, string bodyLocation) { throw new System.NotImplementedException("Items and trade"); }
-    public bool ChangeMagicItem(string shortName, string bodyLocation) { throw new System.NotImplementedException("Items and trade"); }
-    public bool UnequipItem(string shortName, string bodyLocation) { throw new System.NotImplementedException("Items and trade"); }
-    public int TotalWeaponHands() { throw new System.NotImplementedException("Items and trade"); }
-    public int GetCharAC() { throw new System.NotImplementedException("Items and trade"); }
+    /// <summary>
+    /// The catalogue price of any item or spell; 0 for a short name the catalogue lacks.
+    /// </summary>
+    public int GetItemBuyPrice(string shortName)
+    {
+        IAllItems item = DataManager.instance.GetItemByShortName(shortName);
+        return item == null ? 0 : item.GetPrice();
+    }
+
+    /// <summary>
+    /// What a merchant pays: half the buy price, rounded down, whether or not the item is held.
+    /// </summary>
+    public int GetItemSellPrice(string shortName)
+    {
+        return GetItemBuyPrice(shortName) / 2;
+    }
+
+    /// <summary>
+    /// Takes the price from the character's gold; false when the gold is short. Goods go into the
+    /// inventory; for a spell only the gold is taken, as the callers add the spell themselves.
+    /// </summary>
+    public bool BuyItem(string shortName)
+    {
+        int price = GetItemBuyPrice(shortName);
+        if (chm.pc.charGold < price)
+        {
+            return false;
+        }
+
+        chm.pc.charGold -= price;
+        if (DataManager.instance.GetItemTypeByShortName(shortName) != "spell")
+        {
+            chm.AdjustInventoryByShortName(shortName, 1);
+            chm.instance.SaveChar();
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Sells one of the item for GetItemSellPrice; false when none can be sold (none held, or only
+    /// the one that is equipped).
+    /// </summary>
+    public bool SellItem(string shortName)
+    {
+        int index = chm.GetInvIndexByShortName(shortName);
+        if (index < 0 || chm.inv[index].itemType == "shop" || chm.inv[index].itemCount < (chm.inv[index].isEquipped ? 2 : 1))
+        {
+            return false;
+        }
+
+        chm.pc.charGold += GetItemSellPrice(shortName);
+        chm.AdjustInventoryByShortName(shortName, -1);
+        chm.instance.SaveChar();
+        return true;
+    }
+
+    /// <summary>
+    /// A healing potion heals itemEffectAmount HP up to maxHP; a revive ward brings an unconscious
+    /// character round with at least itemEffectAmount HP. One is taken from the inventory. False,
+    /// with nothing used, when none is held or it would do nothing.
+    /// </summary>
+    public bool UseShopItem(string shortName)
+    {
+        ShopItem item = DataManager.instance.GetShopData(shortName);
+        Character pc = chm.pc;
+        if (item == null || chm.GetItemCountByShortName(shortName) < 1)
+        {
+            return false;
+        }
+
+        if (shortName == "healing potion" && pc.charStatus != "uncon" && pc.currentHP < pc.maxHP)
+        {
+            pc.currentHP = System.Math.Min(pc.maxHP, pc.currentHP + item.itemEffectAmount);
+        }
+        else if (shortName == "revive ward" && pc.charStatus == "uncon")
+        {
+            pc.charStatus = "normal";
+            pc.charStatusStartTime = System.DateTime.UtcNow.ToString();
+            pc.charLastRecoveryTime = pc.charStatusStartTime;
+            pc.currentHP = System.Math.Max(pc.currentHP, item.itemEffectAmount);
+        }
+        else
+        {
+            return false;
+        }
+
+        chm.AdjustInventoryByShortName(shortName, -1);
+        chm.instance.SaveChar();
+        return true;
+    }
+
+    /// <summary>
+    /// Marks the inventory row of an item equipped or not; an item still held in another slot stays
+    /// equipped.
+    /// </summary>
+    private void SetEquipped(string shortName, bool equipped)
+    {
+        int index = chm.GetInvIndexByShortName(shortName);
+        if (index >= 0)
+        {
+            chm.inv[index].isEquipped = equipped || chm.GetIsItemEquipped(shortName);
+        }
+    }
+
+    private bool IsHeld(string shortName, string itemType)
+    {
+        int index = chm.GetInvIndexByShortName(shortName);
+        return index >= 0 && chm.inv[index].itemCount > 0 && chm.inv[index].itemType == itemType;
+    }
+
+    private bool IsShield(string shortName)
+    {
+        ArmorStats armor = DataManager.instance.GetArmorData(shortName);
+        return armor != null && armor.armType == "Shields";
+    }
+
+    private int WeaponHands(string shortName)
+    {
+        if (string.IsNullOrEmpty(shortName))
+        {
+            return 0;
+        }
+        WeaponStats weapon = DataManager.instance.GetWeaponData(shortName);
+        return weapon != null && weapon.weaponHands == 2 ? 2 : 1;
+    }
+
+    /// <summary>
+    /// Wears held armour that is not a shield, freeing the armour worn before.
+    /// </summary>
+    public bool ChangeArmor(string shortName)
+    {
+        if (!IsHeld(shortName, "armor") || IsShield(shortName) || chm.pc.bodyItem == shortName)
+        {
+            return false;
+        }
+
+        string previous = chm.pc.bodyItem;
+        chm.pc.bodyItem = shortName;
+        if (!string.IsNullOrEmpty(previous))
+        {
+            SetEquipped(previous, false);
+        }
+        SetEquipped(shortName, true);
+        chm.instance.SaveChar();
+        return true;
+    }
+
+    /// <summary>
+    /// Puts a held weapon or shield in "primaryHand" or "offHand". A two-handed weapon fills both
+    /// hands, so the other hand is freed; a one-handed item frees a two-handed weapon held in the
+    /// other hand. One item held once can't be in both hands.
+    /// </summary>
+    public bool ChangeHandItem(string shortName, string bodyLocation)
+    {
+        bool primary = bodyLocation == "primaryHand";
+        string current = primary ? chm.pc.primaryHandItem : chm.pc.offHandItem;
+        string other = primary ? chm.pc.offHandItem : chm.pc.primaryHandItem;
+        bool held = IsHeld(shortName, "weapon") || (IsHeld(shortName, "armor") && IsShield(shortName));
+        if (!held || current == shortName || (other == shortName && chm.GetItemCountByShortName(shortName) < 2))
+        {
+            return false;
+        }
+
+        if (WeaponHands(shortName) == 2 || WeaponHands(other) == 2)
+        {
+            other = string.Empty;
+        }
+        string previousOther = primary ? chm.pc.offHandItem : chm.pc.primaryHandItem;
+        chm.pc.primaryHandItem = primary ? shortName : other;
+        chm.pc.offHandItem = primary ? other : shortName;
+
+        if (!string.IsNullOrEmpty(current))
+        {
+            SetEquipped(current, false);
+        }
+        if (!string.IsNullOrEmpty(previousOther))
+        {
+            SetEquipped(previousOther, false);
+        }
+        SetEquipped(shortName, true);
+        chm.instance.SaveChar();
+        return true;
+    }
+
+    /// <summary>
+    /// Puts a held magic item that is not worn elsewhere in "magicSlot1", "magicSlot2" or
+    /// "magicSlot3", freeing the item that slot held.
+    /// </summary>
+    public bool ChangeMagicItem(string shortName, string bodyLocation)
+    {
+        ItemItem item = DataManager.instance.GetItemData(shortName);
+        if (!IsHeld(shortName, "item") || item == null || !item.isMagical || chm.GetIsItemEquipped(shortName))
+        {
+            return false;
+        }
+
+        string previous = MagicSlot(bodyLocation);
+        if (bodyLocation == "magicSlot1")
+        {
+            chm.pc.magicSlot1 = shortName;
+        }
+        else if (bodyLocation == "magicSlot2")
+        {
+            chm.pc.magicSlot2 = shortName;
+        }
+        else if (bodyLocation == "magicSlot3")
+        {
+            chm.pc.magicSlot3 = shortName;
+        }
+        else
+        {
+            return false;
+        }
+
+        if (!string.IsNullOrEmpty(previous))
+        {
+            SetEquipped(previous, false);
+        }
+        SetEquipped(shortName, true);
+        chm.instance.SaveChar();
+        return true;
+    }
+
+    private string MagicSlot(string bodyLocation)
+    {
+        return bodyLocation == "magicSlot1" ? chm.pc.magicSlot1 : bodyLocation == "magicSlot2" ? chm.pc.magicSlot2 : bodyLocation == "magicSlot3" ? chm.pc.magicSlot3 : null;
+    }
+
+    /// <summary>
+    /// Empties the slot holding the item; false when that slot does not hold it.
+    /// </summary>
+    public bool UnequipItem(string shortName, string bodyLocation)
+    {
+        Character pc = chm.pc;
+        if (bodyLocation == "body" && pc.bodyItem == shortName)
+        {
+            pc.bodyItem = string.Empty;
+        }
+        else if (bodyLocation == "primaryHand" && pc.primaryHandItem == shortName)
+        {
+            pc.primaryHandItem = string.Empty;
+        }
+        else if (bodyLocation == "offHand" && pc.offHandItem == shortName)
+        {
+            pc.offHandItem = string.Empty;
+        }
+        else if (MagicSlot(bodyLocation) == shortName && !string.IsNullOrEmpty(shortName))
+        {
+            if (bodyLocation == "magicSlot1") pc.magicSlot1 = string.Empty;
+            if (bodyLocation == "magicSlot2") pc.magicSlot2 = string.Empty;
+            if (bodyLocation == "magicSlot3") pc.magicSlot3 = string.Empty;
+        }
+        else
+        {
+            return false;
+        }
+
+        SetEquipped(shortName, false);
+        chm.instance.SaveChar();
+        return true;
+    }
+
+    /// <summary>
+    /// The hands the held weapons and shield use; 2 with a two-handed weapon.
+    /// </summary>
+    public int TotalWeaponHands()
+    {
+        return WeaponHands(chm.pc.primaryHandItem) + WeaponHands(chm.pc.offHandItem);
+    }
+
+    /// <summary>
+    /// Worn armour gives its armACBonus plus the Dex modifier up to the armour's
+    /// dexterityModifierMax; unarmoured it is 10 plus the Dex modifier. A shield in a hand adds its
+    /// armACBonus.
+    /// </summary>
+    public int GetCharAC()
+    {
+        Character pc = chm.pc;
+        int dexMod = GameCalc.StatMod(pc.charDexBase);
+        int ac = 10 + dexMod;
+
+        ArmorStats armor = string.IsNullOrEmpty(pc.bodyItem) ? null : DataManager.instance.GetArmorData(pc.bodyItem);
+        if (armor != null)
+        {
+            ac = armor.armACBonus + System.Math.Min(dexMod, armor.dexterityModifierMax);
+        }
+        foreach (string hand in new string[] { pc.primaryHandItem, pc.offHandItem })
+        {
+            if (!string.IsNullOrEmpty(hand) && IsShield(hand))
+            {
+                ac += DataManager.instance.GetArmorData(hand).armACBonus;
+            }
+        }
+        return ac;
+    }
 
     public void SetCombatMob(GameObject mob) { throw new System.NotImplementedException("Combat"); }
     public bool GetIsCombatMobLoaded() { throw new System.NotImplementedException("Combat"); }

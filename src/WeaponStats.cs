@@ -25,6 +25,11 @@ public class WeaponStats : IAllItems
 
     public bool isActive;
 
+    /// <summary>
+    /// Hands the weapon needs: 1, or 2 for a two-handed weapon.
+    /// </summary>
+    public int weaponHands;
+
     string IAllItems.GetType()
     {
         return itemType;

@@ -124,7 +124,7 @@ public class CharacterTests
             game.Restart();
             game.SignIn();
             List<string> screen = game.Show();
-            Assert.Contains("CharacterSelectionMenu/characterListContent/characterItem(Clone): 2. Bea, Gnome, level 1", screen);
+            Assert.Contains("CharacterSelectionMenu/characterListContent/characterItem(Clone)#2: 2. Bea, Gnome, level 1", screen);
 
             game.Do("press CharacterSelectionMenu.DeleteCharacter 1", "wait 0.2");
             screen = game.Show();

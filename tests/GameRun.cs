@@ -80,6 +80,30 @@ public sealed class GameRun : IDisposable
         for (int i = 0; i < 240 && (!SpawnController.RMSRun || SpawnController.GetSpawnRunning()); i++) Host.Wait(0.5f);
     }
 
+    /// <summary>The text shown at the end of that object path, or null.</summary>
+    public string Text(string pathEnd)
+    {
+        string line = Show().FirstOrDefault(l => l.Contains(pathEnd + ": "));
+        return line?.Substring(line.IndexOf(pathEnd + ": ") + pathEnd.Length + 2);
+    }
+
+    /// <summary>The path of the active row whose itemName reads that text, e.g. ".../listItemStore(Clone)#2".</summary>
+    public string Row(string itemName)
+    {
+        string line = Show().First(l => l.EndsWith("/itemName: " + itemName));
+        return line.Substring(0, line.IndexOf("/itemName: "));
+    }
+
+    /// <summary>Opens the row with that item name, then presses the item screen's first action.</summary>
+    public void PickAndAct(string itemName)
+    {
+        Do("press " + Row(itemName) + "/itemButton");
+        string action = Show().First(l => l.StartsWith("[button] ") && l.EndsWith("/itemAction1")).Substring(9);
+        Do("press " + action);
+    }
+
+    public string Popup { get { return Text("ExploreManager/popupCanvas/popupText"); } }
+
     /// <summary>The stored rows of a backend class.</summary>
     public List<Newtonsoft.Json.Linq.JObject> Rows(string className)
     {
