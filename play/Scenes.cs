@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -47,11 +48,19 @@ public static partial class Scenes
             GameObject go = Child(under ?? script.transform, f.Name);
             if (f.FieldType == typeof(GameObject))
             {
-                if (f.Name.EndsWith("Button")) go.AddComponent<Button>();
+                if (f.Name.EndsWith("Button")) Wire(go.AddComponent<Button>(), script, f.Name);
                 f.SetValue(script, go);
             }
             else f.SetValue(script, go.AddComponent(f.FieldType));
         }
+    }
+
+    /// <summary>The editor's OnClick: the script's public method of the button's name, if it has one.</summary>
+    static void Wire(Button button, Component script, string name)
+    {
+        MethodInfo method = script.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+            .FirstOrDefault(m => m.GetParameters().Length == 0 && string.Equals(m.Name, name, StringComparison.OrdinalIgnoreCase));
+        if (method != null) button.onClick.AddListener(() => method.Invoke(script, null));
     }
 
     /// <summary>A Text child whose LocalizedText shows the language file's value for the key.</summary>

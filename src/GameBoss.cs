@@ -240,11 +240,45 @@ public class GameBoss : MonoBehaviour
         return chm.pc.charLevel < maxLevel && chm.pc.charXP >= XPforLevel(chm.pc.charLevel + 1);
     }
 
-    public List<string> StandardLevelBonus(int newLevel) { throw new System.NotImplementedException("Level up"); }
-    public int MaxSpellPoints() { throw new System.NotImplementedException("Level up"); }
-    public int MaxSpellSlots() { throw new System.NotImplementedException("Level up"); }
-    public List<string> ArmorProficiency() { throw new System.NotImplementedException("Level up"); }
-    public List<string> WeaponProficiency() { throw new System.NotImplementedException("Level up"); }
+    /// <summary>
+    /// What reaching a level brings besides the ability pick: hit points for the Con modifier at
+    /// every level, a proficiency point at 5, 9, 13 and 17, and an ability score point at 4, 8, 12,
+    /// 16 and 19.
+    /// </summary>
+    public List<string> StandardLevelBonus(int newLevel)
+    {
+        List<string> bonus = new List<string>();
+        if (newLevel == 5 || newLevel == 9 || newLevel == 13 || newLevel == 17)
+        {
+            bonus.Add("1 prof");
+        }
+        bonus.Add("con mod hp");
+        if (newLevel == 4 || newLevel == 8 || newLevel == 12 || newLevel == 16 || newLevel == 19)
+        {
+            bonus.Add("1 stat");
+        }
+        return bonus;
+    }
+
+    public int MaxSpellPoints()
+    {
+        return 10;
+    }
+
+    public int MaxSpellSlots()
+    {
+        return 5;
+    }
+
+    public List<string> ArmorProficiency()
+    {
+        return new List<string> { "Light Armor", "Medium Armor", "Heavy Armor", "Shields" };
+    }
+
+    public List<string> WeaponProficiency()
+    {
+        return new List<string> { "Simple Weapons", "Martial Weapons" };
+    }
 
     /// <summary>
     /// The player's tier on the mob challenge-rating scale: one tier for every two levels.
