@@ -121,7 +121,7 @@ namespace UnityEngine.Purchasing
     {
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            StandInStore store = new StandInStore(listener, builder.definitions);
+            StandInStore store = StandInStore.Current = new StandInStore(listener, builder.definitions);
             Debug.Log("[Store] initialized with " + store.products.all.Length + " products");
             listener.OnInitialized(store, store);
         }
@@ -148,8 +148,18 @@ namespace UnityEngine.Purchasing
                 });
         }
 
+        public static StandInStore Current { get; internal set; }
+
         /// <summary>Only a test calls this: the next purchase is paid.</summary>
         public static void ApproveNextPurchase() { approveNext = true; }
+
+        /// <summary>Only a test calls this: a purchase arrives with a receipt of the test's own making.</summary>
+        public PurchaseProcessingResult Deliver(string productId, string receipt)
+        {
+            Product product = collection.WithID(productId);
+            product.receipt = receipt;
+            return listener.ProcessPurchase(new PurchaseEventArgs(product));
+        }
 
         public ProductCollection products { get { return collection; } }
 
