@@ -65,6 +65,7 @@ public static partial class Scenes
         Script<NearbyMobQuery>("NearbyMobQuery");
         Script<TouchManager>("TouchManager");
         Script<MrAnimator>("MrAnimator");
+        Script<Leaderboard>("Leaderboard");
 
         // the Player, at the world origin
         AvatarManager avatar = Script<AvatarManager>("Player");
@@ -169,6 +170,20 @@ public static partial class Scenes
         foreach (string screen in screens)
             if (screen != "mainMenu" && screen != "closeButton")
                 ((GameObject)typeof(ExpMainMenu).GetField(screen).GetValue(menu)).SetActive(false);
+
+        string[,] buttons = { { "recoverCharButton", "RecoverCharacter" }, { "increaseXPButton", "IncreaseExperience" },
+            { "increaseGoldButton", "IncreaseGold" }, { "saveButton", "SaveCharacter" }, { "itemsButton", "GetItems" },
+            { "devInfoButton", "DevInfo" }, { "localNotifyButton", "LocalNotification" }, { "restStartButton", "RestButton" },
+            { "restStopButton", "RestButton" }, { "learnSpellsButton", "LearnSpellButton" }, { "townHealerButton", "TempleButton" },
+            { "closeButton", "CloseButton2" } };
+        for (int i = 0; i < buttons.GetLength(0); i++)
+            Wire(((GameObject)typeof(ExpMainMenu).GetField(buttons[i, 0]).GetValue(menu)).GetComponent<Button>(), menu, buttons[i, 1]);
+        menu.settingsSFXon.onValueChanged.AddListener(menu.ToggleSFXOn);
+        menu.settingsSFXvibrate.onValueChanged.AddListener(menu.ToggleSFXVibrate);
+        menu.settingsMusicon.onValueChanged.AddListener(menu.ToggleMusicOn);
+        menu.settingsCombatRollon.onValueChanged.AddListener(menu.TobbleCombatRoll);
+        menu.settingsSFXslider.onValueChanged.AddListener(menu.SetSFXVolume);
+        menu.settingsMusicslider.onValueChanged.AddListener(menu.SetMusicVolume);
 
         LevelUp levelUp = Child(menu.mainCanvas.transform, "LevelUp").AddComponent<LevelUp>();
         levelUp.listItemPrefab = menu.listItemFramePrefab;

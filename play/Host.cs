@@ -220,6 +220,16 @@ public class Host
             dropdown.value = index;
             return;
         }
+        if (held is Toggle single)
+        {
+            single.isOn = text == "on";
+            return;
+        }
+        if (held is Slider slider)
+        {
+            slider.value = float.Parse(text, CultureInfo.InvariantCulture);
+            return;
+        }
         ToggleGroup group = held as ToggleGroup ?? (held as GameObject)?.GetComponent<ToggleGroup>();
         Toggle toggle = group?.GetComponentsInChildren<Toggle>().FirstOrDefault(t => t.group == group && t.name == text);
         if (toggle == null) throw new ArgumentException("no toggle " + text);

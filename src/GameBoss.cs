@@ -173,6 +173,7 @@ public class GameBoss : MonoBehaviour
         ParseObject.RegisterSubclass<GeoTown>();
 
         Input.location.Start();
+        LoadSettings();
 
         StartCoroutine(LoadGame());
     }
@@ -202,6 +203,40 @@ public class GameBoss : MonoBehaviour
         Debug.Log("[GameBoss] Language file and " + dataFiles.GetLength(0) + " tables loaded");
 
         SceneManager.LoadScene(sceneMain);
+    }
+
+    /// <summary>
+    /// The settings screen keeps its values in PlayerPrefs; a value not kept yet is written there
+    /// from the defaults above, so the screen shows what is in force. devMode is read from the
+    /// "devMode" key and is off unless it says "true".
+    /// </summary>
+    private void LoadSettings()
+    {
+        sfxVolume = LoadFloat("sfxVolume", sfxVolume);
+        musicVolume = LoadFloat("musicVolume", musicVolume);
+        sfxOn = LoadBool("sfxOn", sfxOn);
+        sfxVibrate = LoadBool("sfxVibrate", sfxVibrate);
+        musicOn = LoadBool("musicOn", musicOn);
+        rollCombat = LoadBool("rollCombat", rollCombat);
+        devMode = PlayerPrefs.GetString("devMode") == "true";
+    }
+
+    private float LoadFloat(string key, float value)
+    {
+        if (!PlayerPrefs.HasKey(key))
+        {
+            PlayerPrefs.SetFloat(key, value);
+        }
+        return PlayerPrefs.GetFloat(key);
+    }
+
+    private bool LoadBool(string key, bool value)
+    {
+        if (!PlayerPrefs.HasKey(key))
+        {
+            PlayerPrefs.SetString(key, value ? "true" : "false");
+        }
+        return PlayerPrefs.GetString(key) == "true";
     }
 
     private bool IsTableLoaded(string dataType)
@@ -366,8 +401,32 @@ public class GameBoss : MonoBehaviour
         }
     }
 
-    public int SpellsKnown() { throw new System.NotImplementedException("Character screens"); }
-    public int CantripsKnown() { throw new System.NotImplementedException("Character screens"); }
+    /// <summary>
+    /// The spells (not cantrips) the character knows.
+    /// </summary>
+    public int SpellsKnown()
+    {
+        return CountSpells(false);
+    }
+
+    public int CantripsKnown()
+    {
+        return CountSpells(true);
+    }
+
+    private int CountSpells(bool cantrips)
+    {
+        int count = 0;
+        foreach (string shortName in chm.pc.spellsKnown)
+        {
+            SpellItem spell = DataManager.instance.GetSpellData(shortName);
+            if (spell != null && spell.isCantrip == cantrips)
+            {
+                count++;
+            }
+        }
+        return count;
+    }
 
     /// <summary>
     /// The catalogue price of any item or spell; 0 for a short name the catalogue lacks.

@@ -67,6 +67,9 @@ namespace Parse
         static readonly object gate = new object();
         static readonly Random rnd = new Random();
 
+        /// <summary>While set, queries get no answer, as from a server that is down.</summary>
+        public static bool NotAnswering { get; set; }
+
         /// <summary>The data file; a setting of the host names it.</summary>
         public static string DataFile { get; set; } = "parse-data.json";
 
@@ -74,6 +77,7 @@ namespace Parse
         public static void Start(string dataFile)
         {
             DataFile = dataFile;
+            NotAnswering = false;
             ParseUser.CurrentUser = null;
         }
 
@@ -341,13 +345,38 @@ namespace Parse
     public class ParseQuery<T> where T : ParseObject, new()
     {
         readonly List<Func<JObject, bool>> constraints = new List<Func<JObject, bool>>();
+        readonly List<string> includes = new List<string>();
+        string orderKey;
+        int limit = 100;
 
         public ParseQuery() { }
 
         ParseQuery(ParseQuery<T> source, Func<JObject, bool> constraint)
         {
             constraints.AddRange(source.constraints);
-            constraints.Add(constraint);
+            includes.AddRange(source.includes);
+            orderKey = source.orderKey;
+            limit = source.limit;
+            if (constraint != null) constraints.Add(constraint);
+        }
+
+        /// <summary>Highest first, by the number under the key.</summary>
+        public ParseQuery<T> OrderByDescending(string key)
+        {
+            return new ParseQuery<T>(this, null) { orderKey = key };
+        }
+
+        public ParseQuery<T> Limit(int count)
+        {
+            return new ParseQuery<T>(this, null) { limit = count };
+        }
+
+        /// <summary>The object a pointer under the key points at comes back filled.</summary>
+        public ParseQuery<T> Include(string key)
+        {
+            ParseQuery<T> query = new ParseQuery<T>(this, null);
+            query.includes.Add(key);
+            return query;
         }
 
         string ClassName { get { return ParseObject.ClassNameOf(typeof(T)); } }
@@ -372,18 +401,26 @@ namespace Parse
         List<T> Run()
         {
             List<T> found = new List<T>();
-            foreach (KeyValuePair<string, JObject> row in ParseServer.Rows(ClassName))
-                if (constraints.All(c => c(row.Value)))
-                {
-                    T o = new T();
-                    o.ObjectId = row.Key;
-                    o.Fill(row.Value);
-                    found.Add(o);
-                }
+            IEnumerable<KeyValuePair<string, JObject>> rows = ParseServer.Rows(ClassName).Where(row => constraints.All(c => c(row.Value)));
+            if (orderKey != null) rows = rows.OrderByDescending(row => row.Value[orderKey] == null ? double.MinValue : (double)row.Value[orderKey]);
+            foreach (KeyValuePair<string, JObject> row in rows.Take(limit))
+            {
+                T o = new T();
+                o.ObjectId = row.Key;
+                o.Fill(row.Value);
+                foreach (string key in includes)
+                    if (o.data.TryGetValue(key, out object v) && v is ParseObject pointed
+                        && ParseServer.Rows(pointed.ClassName).FirstOrDefault(r => r.Key == pointed.ObjectId).Value is JObject pointedRow)
+                        pointed.Fill(pointedRow);
+                found.Add(o);
+            }
             return found;
         }
 
-        public Task<IEnumerable<T>> FindAsync() { return Task.FromResult<IEnumerable<T>>(Run()); }
+        public Task<IEnumerable<T>> FindAsync()
+        {
+            return ParseServer.NotAnswering ? new TaskCompletionSource<IEnumerable<T>>().Task : Task.FromResult<IEnumerable<T>>(Run());
+        }
 
         public Task<T> FirstAsync()
         {

@@ -66,6 +66,7 @@ namespace UnityEngine
             File.WriteAllText(FilePath, JsonConvert.SerializeObject(prefs));
         }
 
+        public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
         public static float GetFloat(string key) { return Prefs.TryGetValue(key, out object v) ? Convert.ToSingle(v) : 0f; }
         public static string GetString(string key) { return Prefs.TryGetValue(key, out object v) ? Convert.ToString(v) : string.Empty; }
         public static void SetFloat(string key, float value) { Set(key, value); }

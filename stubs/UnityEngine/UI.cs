@@ -73,7 +73,21 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        public virtual float value { get; set; }
+        float current;
+
+        /// <summary>A change calls onValueChanged, which the scene wires.</summary>
+        public virtual float value
+        {
+            get { return current; }
+            set
+            {
+                if (current == value) return;
+                current = value;
+                onValueChanged.Invoke();
+            }
+        }
+
+        public Events.UnityEvent onValueChanged { get; set; } = new Events.UnityEvent();
     }
 
     public class Dropdown : Selectable
@@ -107,18 +121,22 @@ namespace UnityEngine.UI
         ToggleGroup toggleGroup;
         bool on;
 
-        /// <summary>Turning one toggle of a group on turns the others off.</summary>
+        /// <summary>Turning one toggle of a group on turns the others off; a change calls onValueChanged.</summary>
         public bool isOn
         {
             get { return on; }
             set
             {
+                bool changed = on != value;
                 on = value;
                 if (value && toggleGroup != null)
                     foreach (Toggle other in toggleGroup.toggles.ToList())
                         if (other != this) other.on = false;
+                if (changed) onValueChanged.Invoke();
             }
         }
+
+        public Events.UnityEvent onValueChanged { get; set; } = new Events.UnityEvent();
 
         public ToggleGroup group
         {
