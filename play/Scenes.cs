@@ -20,6 +20,7 @@ public static partial class Scenes
         EngineLoop.RegisterScene(GameBoss.sceneCharacterSelection, CharacterSelectionScene);
         EngineLoop.RegisterScene(GameBoss.sceneCharacterCreation, CharacterCreationScene);
         EngineLoop.RegisterScene(GameBoss.sceneExplore, ExploreScene);
+        EngineLoop.RegisterScene(GameBoss.sceneCombat, CombatScene);
     }
 
     static T Script<T>(string name) where T : Component

@@ -103,8 +103,14 @@ public class GameBoss : MonoBehaviour
     /// </summary>
     public static List<string> npcTypes = new List<string> { "merchant", "wizard", "trainer" };
 
-    public static List<string> randomSpawnDay = new List<string> { "twisted sapling", "goblin", "wolf", "ogre" };
-    public static List<string> randomSpawnNight = new List<string> { "dragon kin", "wolf", "skeleton", "ogre" };
+    public static List<string> randomSpawnDay = new List<string> { "twisted sapling", "goblin", "dust devil", "wolf", "ogre" };
+    public static List<string> randomSpawnNight = new List<string> { "dragon kin", "imp", "wolf", "skeleton", "ogre" };
+
+    // The mob handed to combat
+    public static MobItem combatMob;
+    public static GOData combatMobData;
+    public static string combatMobName = string.Empty;
+    private static bool combatMobLoaded = false;
 
     // Rage, for the running game only
     public static bool isRaging = false;
@@ -123,7 +129,7 @@ public class GameBoss : MonoBehaviour
     /// <summary>
     /// The mobs this version of the game spawns.
     /// </summary>
-    public static List<string> versionMobs = new List<string> { "twisted sapling", "dragon kin", "goblin", "wolf", "skeleton", "ogre" };
+    public static List<string> versionMobs = new List<string> { "twisted sapling", "dragon kin", "goblin", "imp", "dust devil", "wolf", "skeleton", "ogre" };
 
     /// <summary>
     /// Sprites loaded once from Resources, by short name or path.
@@ -724,6 +730,22 @@ public class GameBoss : MonoBehaviour
         return ac;
     }
 
-    public void SetCombatMob(GameObject mob) { throw new System.NotImplementedException("Combat"); }
-    public bool GetIsCombatMobLoaded() { throw new System.NotImplementedException("Combat"); }
+    /// <summary>
+    /// Hands the touched mob to combat: its map object's name (its GeoMob id), its GOData, and a
+    /// fresh copy of its catalogue entry at full hit points.
+    /// </summary>
+    public void SetCombatMob(GameObject mob)
+    {
+        combatMobLoaded = false;
+        combatMobName = mob.name;
+        combatMobData = mob.GetComponentInChildren<GOData>();
+        combatMob = JsonUtility.FromJson<MobItem>(JsonUtility.ToJson(DataManager.instance.GetMobData(combatMobData.ShortName)));
+        combatMob.currentHP = combatMob.maxHP;
+        combatMobLoaded = true;
+    }
+
+    public bool GetIsCombatMobLoaded()
+    {
+        return combatMobLoaded;
+    }
 }

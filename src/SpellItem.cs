@@ -27,6 +27,15 @@ public class SpellItem : IAllItems
 
     public bool isCantrip;
 
+    /// <summary>
+    /// "damage" hits the foe, "heal" heals the caster, for spellDiceCount dice of spellDiceSize.
+    /// </summary>
+    public string spellEffect;
+
+    public int spellDiceCount;
+
+    public int spellDiceSize;
+
     string IAllItems.GetType()
     {
         return itemType;

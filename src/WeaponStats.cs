@@ -30,6 +30,18 @@ public class WeaponStats : IAllItems
     /// </summary>
     public int weaponHands;
 
+    /// <summary>
+    /// A hit does damageDiceCount dice of damageDiceSize, of damageType. Proficiency in
+    /// weaponProficiency adds the proficiency bonus to hit.
+    /// </summary>
+    public int damageDiceCount;
+
+    public int damageDiceSize;
+
+    public string damageType;
+
+    public string weaponProficiency;
+
     string IAllItems.GetType()
     {
         return itemType;

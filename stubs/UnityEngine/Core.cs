@@ -91,6 +91,7 @@ namespace UnityEngine
     public static class JsonUtility
     {
         public static T FromJson<T>(string json) { return JsonConvert.DeserializeObject<T>(json); }
+        public static string ToJson(object obj) { return JsonConvert.SerializeObject(obj); }
     }
 
     public class WWW

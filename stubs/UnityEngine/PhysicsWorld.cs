@@ -33,7 +33,8 @@ namespace UnityEngine
                 }
                 t.position = t.position + new Vector3(0, ground.Max.y - own.Min.y, 0);
                 Vector3 v = body.velocity;
-                body.velocity = new Vector3(v.x * 0.8f, v.y < 0 ? -v.y * 0.3f : v.y, v.z * 0.8f);
+                float bounce = v.y < 0 ? -v.y * 0.3f : v.y;
+                body.velocity = new Vector3(v.x * 0.8f, bounce < 0.5f ? 0 : bounce, v.z * 0.8f);
                 body.angularVelocity = body.angularVelocity * 0.8f;
                 if (grounded.Add(body)) Physics.Tell(body.gameObject, "OnCollisionEnter");
                 if (body.velocity.magnitude < 0.05f && body.angularVelocity.magnitude < 0.05f)
