@@ -38,6 +38,9 @@ public class ExploreTests
             Assert.Contains("[slider] ExploreManager/hudCanvas/playerHealth: 100", screen);
             Assert.Contains("[slider] ExploreManager/hudCanvas/playerXPtoLevel: 0", screen);
             Assert.Contains(screen, l => l.StartsWith("ExploreManager/hudCanvas/devInfoBox: Nearby creatures: "));
+            AvatarManager avatar = UnityEngine.Object.FindObjectOfType<AvatarManager>();
+            Assert.Equal(chm.avatar.baseMaterial, avatar.bodyRenderer.material.name);
+            Assert.Same(avatar.playerModel.GetComponent<Animator>(), MrAnimator.playerModel);
         }
     }
 
@@ -196,12 +199,14 @@ public class ExploreTests
         using (GameRun game = new GameRun())
         {
             game.EnterExplore();
+            int vibrations = Handheld.vibrations;
             for (int i = 1; i <= 4; i++) NotifyManager.instance.AddNotificationButton("Note " + i, "message " + i, GameBoss.motdNotifyIcon);
             NotifyManager.instance.AddBigNotification("Achievement Unlocked", "big", GameBoss.levelupNotifyIcon);
             game.Do("wait 0.1");
             List<string> screen = game.Show();
             Assert.Contains("NotifyManager/bigNotifyCanvas/notifyBigMessage(Clone)/notifyTitle: Achievement Unlocked", screen);
             Assert.DoesNotContain(screen, l => l.Contains("Note 1"));
+            Assert.Equal(vibrations + 1, Handheld.vibrations);
 
             game.Do("press Notification.AchievementClick", "wait 0.1");
             screen = game.Show();
