@@ -242,6 +242,25 @@ public class ExploreTests
     }
 
     [Fact]
+    public void ThePlayerWalksRunsAndIdlesWithTheDevicesSpeed()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.EnterExplore();
+            Animator model = MrAnimator.playerModel;
+            game.Do("gps 51.50071 -0.1246", "wait 1", "gps 51.50072 -0.1246", "wait 0.5");
+            Assert.Equal("walk", SpawnController.playerState);
+            Assert.True(model.GetBool("Walk"));
+            game.Do("gps 51.5009 -0.1246", "wait 1");
+            Assert.Equal("run", SpawnController.playerState);
+            Assert.True(model.GetBool("Run"));
+            game.Do("wait 11");
+            Assert.Equal("idle", SpawnController.playerState);
+            Assert.False(model.GetBool("Run"));
+        }
+    }
+
+    [Fact]
     public void SkyGpsReadoutAndCameraSwipe()
     {
         using (GameRun game = new GameRun())

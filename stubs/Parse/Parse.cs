@@ -52,13 +52,12 @@ namespace Parse
 
     public struct ParseGeoDistance
     {
-        const double EarthMeanRadiusKilometers = 6371.0, EarthMeanRadiusMiles = 3958.8;
+        const double EarthMeanRadiusKilometers = 6371.0;
 
         public ParseGeoDistance(double radians) { Radians = radians; }
         public double Radians { get; private set; }
         public double Kilometers { get { return Radians * EarthMeanRadiusKilometers; } }
         public static ParseGeoDistance FromKilometers(double kilometers) { return new ParseGeoDistance(kilometers / EarthMeanRadiusKilometers); }
-        public static ParseGeoDistance FromMiles(double miles) { return new ParseGeoDistance(miles / EarthMeanRadiusMiles); }
     }
 
     /// <summary>The stand-in server: one JSON file of rows by class name and objectId.</summary>
@@ -182,8 +181,6 @@ namespace Parse
             get { return data[key]; }
             set { data[key] = value; dirtyKeys.Add(key); }
         }
-
-        public bool ContainsKey(string key) { return data.ContainsKey(key); }
 
         public bool TryGetValue<T>(string key, out T result)
         {
@@ -317,8 +314,6 @@ namespace Parse
     public class ParseUser : ParseObject
     {
         public static ParseUser CurrentUser { get; internal set; }
-
-        public string Username { get { return GetProperty<string>("username"); } }
 
         /// <summary>Fails with "Invalid username/password." unless the pair matches a stored user.</summary>
         public static Task<ParseUser> LogInAsync(string username, string password)
