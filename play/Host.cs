@@ -97,7 +97,7 @@ public class Host
         return true;
     }
 
-    /// <summary>Each active Text, button, input field and slider of the loaded scenes.</summary>
+    /// <summary>Each active Text, button, input field, dropdown, toggle and slider of the loaded scenes, and the world objects on the map.</summary>
     void Show()
     {
         foreach (GameObject root in EngineLoop.SceneObjects().Where(go => go.transform.parent == null))

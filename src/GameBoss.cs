@@ -380,9 +380,13 @@ public class GameBoss : MonoBehaviour
         {
             bool resting = pc.charStatus == "restopen" || pc.charStatus == "restinn";
             System.DateTime from = System.DateTime.Parse(pc.charLastRecoveryTime);
-            if (resting && System.DateTime.Parse(pc.charStatusStartTime) > from)
+            if (resting)
             {
-                from = System.DateTime.Parse(pc.charStatusStartTime);
+                System.DateTime restStart = System.DateTime.Parse(pc.charStatusStartTime);
+                if (restStart > from)
+                {
+                    from = restStart;
+                }
             }
 
             int intervals = (int)((now - from).TotalMinutes / recoveryInterval);
@@ -588,30 +592,28 @@ public class GameBoss : MonoBehaviour
     /// </summary>
     public bool ChangeHandItem(string shortName, string bodyLocation)
     {
-        bool primary = bodyLocation == "primaryHand";
-        string current = primary ? chm.pc.primaryHandItem : chm.pc.offHandItem;
-        string other = primary ? chm.pc.offHandItem : chm.pc.primaryHandItem;
+        string otherLocation = bodyLocation == "primaryHand" ? "offHand" : "primaryHand";
+        string current = Slot(bodyLocation);
+        string other = Slot(otherLocation);
         bool held = IsHeld(shortName, "weapon") || (IsHeld(shortName, "armor") && IsShield(shortName));
         if (!held || current == shortName || (other == shortName && chm.GetItemCountByShortName(shortName) < 2))
         {
             return false;
         }
 
+        SetSlot(bodyLocation, shortName);
         if (WeaponHands(shortName) == 2 || WeaponHands(other) == 2)
         {
-            other = string.Empty;
+            SetSlot(otherLocation, string.Empty);
         }
-        string previousOther = primary ? chm.pc.offHandItem : chm.pc.primaryHandItem;
-        chm.pc.primaryHandItem = primary ? shortName : other;
-        chm.pc.offHandItem = primary ? other : shortName;
 
         if (!string.IsNullOrEmpty(current))
         {
             SetEquipped(current, false);
         }
-        if (!string.IsNullOrEmpty(previousOther))
+        if (!string.IsNullOrEmpty(other))
         {
-            SetEquipped(previousOther, false);
+            SetEquipped(other, false);
         }
         SetEquipped(shortName, true);
         chm.instance.SaveChar();
@@ -625,29 +627,13 @@ public class GameBoss : MonoBehaviour
     public bool ChangeMagicItem(string shortName, string bodyLocation)
     {
         ItemItem item = DataManager.instance.GetItemData(shortName);
-        if (!IsHeld(shortName, "item") || item == null || !item.isMagical || chm.GetIsItemEquipped(shortName))
+        if (!IsHeld(shortName, "item") || item == null || !item.isMagical || chm.GetIsItemEquipped(shortName) || !bodyLocation.StartsWith("magicSlot"))
         {
             return false;
         }
 
-        string previous = MagicSlot(bodyLocation);
-        if (bodyLocation == "magicSlot1")
-        {
-            chm.pc.magicSlot1 = shortName;
-        }
-        else if (bodyLocation == "magicSlot2")
-        {
-            chm.pc.magicSlot2 = shortName;
-        }
-        else if (bodyLocation == "magicSlot3")
-        {
-            chm.pc.magicSlot3 = shortName;
-        }
-        else
-        {
-            return false;
-        }
-
+        string previous = Slot(bodyLocation);
+        SetSlot(bodyLocation, shortName);
         if (!string.IsNullOrEmpty(previous))
         {
             SetEquipped(previous, false);
@@ -657,9 +643,37 @@ public class GameBoss : MonoBehaviour
         return true;
     }
 
-    private string MagicSlot(string bodyLocation)
+    /// <summary>
+    /// The item in a body location ("body", "primaryHand", "offHand", "magicSlot1" to "magicSlot3");
+    /// null for any other location.
+    /// </summary>
+    private string Slot(string bodyLocation)
     {
-        return bodyLocation == "magicSlot1" ? chm.pc.magicSlot1 : bodyLocation == "magicSlot2" ? chm.pc.magicSlot2 : bodyLocation == "magicSlot3" ? chm.pc.magicSlot3 : null;
+        Character pc = chm.pc;
+        switch (bodyLocation)
+        {
+            case "body": return pc.bodyItem;
+            case "primaryHand": return pc.primaryHandItem;
+            case "offHand": return pc.offHandItem;
+            case "magicSlot1": return pc.magicSlot1;
+            case "magicSlot2": return pc.magicSlot2;
+            case "magicSlot3": return pc.magicSlot3;
+            default: return null;
+        }
+    }
+
+    private void SetSlot(string bodyLocation, string shortName)
+    {
+        Character pc = chm.pc;
+        switch (bodyLocation)
+        {
+            case "body": pc.bodyItem = shortName; break;
+            case "primaryHand": pc.primaryHandItem = shortName; break;
+            case "offHand": pc.offHandItem = shortName; break;
+            case "magicSlot1": pc.magicSlot1 = shortName; break;
+            case "magicSlot2": pc.magicSlot2 = shortName; break;
+            case "magicSlot3": pc.magicSlot3 = shortName; break;
+        }
     }
 
     /// <summary>
@@ -667,30 +681,12 @@ public class GameBoss : MonoBehaviour
     /// </summary>
     public bool UnequipItem(string shortName, string bodyLocation)
     {
-        Character pc = chm.pc;
-        if (bodyLocation == "body" && pc.bodyItem == shortName)
-        {
-            pc.bodyItem = string.Empty;
-        }
-        else if (bodyLocation == "primaryHand" && pc.primaryHandItem == shortName)
-        {
-            pc.primaryHandItem = string.Empty;
-        }
-        else if (bodyLocation == "offHand" && pc.offHandItem == shortName)
-        {
-            pc.offHandItem = string.Empty;
-        }
-        else if (MagicSlot(bodyLocation) == shortName && !string.IsNullOrEmpty(shortName))
-        {
-            if (bodyLocation == "magicSlot1") pc.magicSlot1 = string.Empty;
-            if (bodyLocation == "magicSlot2") pc.magicSlot2 = string.Empty;
-            if (bodyLocation == "magicSlot3") pc.magicSlot3 = string.Empty;
-        }
-        else
+        if (string.IsNullOrEmpty(shortName) || Slot(bodyLocation) != shortName)
         {
             return false;
         }
 
+        SetSlot(bodyLocation, string.Empty);
         SetEquipped(shortName, false);
         chm.instance.SaveChar();
         return true;

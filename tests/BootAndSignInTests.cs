@@ -47,8 +47,7 @@ public class BootAndSignInTests
             game.Do("press ModalPanel.okButton", "wait 0.1");
             Assert.Equal("characterselection", game.ActiveScene);
 
-            UnityEngine.SceneManagement.SceneManager.LoadScene(GameBoss.sceneMain);
-            game.Do("wait 0.1");
+            game.Do("press CharacterSelectionMenu.GoBack", "wait 0.1");
             List<string> screen = game.Show();
             Assert.Contains("[button] MainScreen/signOutButton", screen);
             Assert.Contains("[button] MainScreen/selectCharacterButton", screen);
@@ -61,10 +60,8 @@ public class BootAndSignInTests
     {
         using (GameRun game = new GameRun())
         {
-            SignIn(game, "adventurer", "quest123");
-            game.Do("press ModalPanel.okButton", "wait 0.1");
-            UnityEngine.SceneManagement.SceneManager.LoadScene(GameBoss.sceneMain);
-            game.Do("wait 0.1", "press MainScreen.SignOutButton");
+            game.SignIn();
+            game.Do("press CharacterSelectionMenu.GoBack", "wait 0.1", "press MainScreen.SignOutButton");
             Assert.Contains(game.Show(), line => line.StartsWith("MainScreen/loadingPanel/label"));
             Assert.Null(ParseUser.CurrentUser);
 

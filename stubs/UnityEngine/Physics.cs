@@ -144,8 +144,8 @@ namespace UnityEngine
         /// </summary>
         internal static void Simulate(float deltaTime)
         {
-            PhysicsWorld.Step(deltaTime);
             List<Collider> all = Colliders().ToList();
+            PhysicsWorld.Step(deltaTime, all);
             HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < all.Count; i++)
                 for (int j = i + 1; j < all.Count; j++)

@@ -12,9 +12,10 @@ namespace UnityEngine
 
         internal static void Reset() { grounded.Clear(); }
 
-        internal static void Step(float dt)
+        /// <summary>Moves every body a step, against the scene's colliders.</summary>
+        internal static void Step(float dt, List<Collider> colliders)
         {
-            List<Collider> solids = Physics.Colliders().Where(c => !c.isTrigger).ToList();
+            List<Collider> solids = colliders.Where(c => !c.isTrigger).ToList();
             foreach (Rigidbody body in EngineLoop.SceneObjects().Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents<Rigidbody>()).ToList())
             {
                 Transform t = body.transform;
