@@ -50,7 +50,6 @@ public class CombatManager : MonoBehaviour
     private bool isAwake = false;
     private bool combatOver = false;
     private bool awaitingRoll = false;
-    private bool rolling = false;
     private string result = string.Empty;
     private bool deepDebug = false;
 
@@ -163,7 +162,6 @@ public class CombatManager : MonoBehaviour
         {
             return;
         }
-        SetRolling(false);
         if (value == -1)
         {
             SetDicePanel(true);
@@ -368,9 +366,12 @@ public class CombatManager : MonoBehaviour
         dicePanel.SetActive(state);
     }
 
+    /// <summary>
+    /// The die keeps its own rolling flags and reports through RollResult, so combat needs no
+    /// state of its own here.
+    /// </summary>
     public void SetRolling(bool state)
     {
-        rolling = state;
     }
 
     // THE END
