@@ -404,7 +404,6 @@ public class CombatManager : MonoBehaviour
         chm.record.Increment("totalKills");
         chm.record.Increment("kills" + char.ToUpper(mob.mobType[0]) + mob.mobType.Substring(1));
         ExploreManager.instance.CheckEarnAchievement();
-        chm.StopCharacterRage();
         chm.instance.SaveChar();
         ExploreManager.instance.UpdateLevelUpState();
 
@@ -437,6 +436,7 @@ public class CombatManager : MonoBehaviour
         chm.pc.charStatusStartTime = DateTime.UtcNow.ToString();
         chm.StopCharacterRage();
         chm.instance.SaveChar();
+        MrNotifier.MNCreateLocalNotification(GameBoss.unconRecoveryTime * 60, string.Format(L("alertUnconRecovery"), chm.pc.charName));
 
         result = string.Empty;
         endText.text = string.Format(L("combatDefeat"), mob.mobName);

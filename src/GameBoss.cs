@@ -351,10 +351,11 @@ public class GameBoss : MonoBehaviour
     }
 
     /// <summary>
-    /// Hit points come back each recoveryInterval: while resting, counted from the later of the rest
-    /// start and the last recovery, and while recovering in the open from the last recovery. An
-    /// unconscious character comes round with 1 HP once unconRecoveryTime has passed. With full HP
-    /// the recovery clock just follows the time, so a later wound starts a fresh interval.
+    /// Hit points and spell points come back each recoveryInterval: while resting, counted from the
+    /// later of the rest start and the last recovery, and while recovering in the open from the last
+    /// recovery. An unconscious character comes round with 1 HP once unconRecoveryTime has passed.
+    /// With full points the recovery clock just follows the time, so a later loss starts a fresh
+    /// interval. Battle rage comes back once rageRecoveryTime has passed since it was used.
     /// </summary>
     public void CheckForRecovery()
     {
@@ -376,39 +377,72 @@ public class GameBoss : MonoBehaviour
                 recovered = true;
             }
         }
-        else if (pc.currentHP < pc.maxHP)
-        {
-            bool resting = pc.charStatus == "restopen" || pc.charStatus == "restinn";
-            System.DateTime from = System.DateTime.Parse(pc.charLastRecoveryTime);
-            if (resting)
-            {
-                System.DateTime restStart = System.DateTime.Parse(pc.charStatusStartTime);
-                if (restStart > from)
-                {
-                    from = restStart;
-                }
-            }
-
-            int intervals = (int)((now - from).TotalMinutes / recoveryInterval);
-            if (intervals > 0)
-            {
-                int perInterval = pc.charStatus == "restinn" ? 4 : resting ? 2 : 1;
-                pc.currentHP = System.Math.Min(pc.maxHP, pc.currentHP + intervals * perInterval);
-                pc.charLastRecoveryTime = from.AddMinutes(intervals * recoveryInterval).ToString();
-                recovered = true;
-            }
-        }
         else
         {
-            pc.charLastRecoveryTime = now.ToString();
+            int hp = pc.currentHP;
+            string hpTime = pc.charLastRecoveryTime;
+            recovered = RecoverPoints(pc, ref hp, pc.maxHP, ref hpTime, now);
+            pc.currentHP = hp;
+            pc.charLastRecoveryTime = hpTime;
+        }
+
+        int sp = pc.currentSpellPoints;
+        string spTime = pc.charLastSPRecoveryTime;
+        recovered |= RecoverPoints(pc, ref sp, pc.maxSpellPoints, ref spTime, now);
+        pc.currentSpellPoints = sp;
+        pc.charLastSPRecoveryTime = spTime;
+
+        int rage = chm.GetAbilityIndex("battle rage 1");
+        if (rage >= 0 && !string.IsNullOrEmpty(chm.ability[rage].abilityLastUsed)
+            && System.DateTime.Parse(chm.ability[rage].abilityLastUsed).AddMinutes(rageRecoveryTime) <= now)
+        {
+            chm.ability[rage].abilityCountCurrent = chm.ability[rage].abilityCountMax;
+            chm.ability[rage].abilityLastUsed = string.Empty;
+            chm.ability[rage].abilityLastRecovered = now.ToString();
+            recovered = true;
         }
 
         if (recovered)
         {
             if (deepDebug)
-                Debug.Log("[GameBoss] Recovery: " + pc.charStatus + ", HP " + pc.currentHP + "/" + pc.maxHP);
+                Debug.Log("[GameBoss] Recovery: " + pc.charStatus + ", HP " + pc.currentHP + "/" + pc.maxHP + ", SP " + pc.currentSpellPoints + "/" + pc.maxSpellPoints);
             chm.instance.SaveChar();
         }
+    }
+
+    /// <summary>
+    /// Adds the points of the whole recoveryIntervals since lastTime, 1 a step, 2 resting in the
+    /// open and 4 at an inn, up to max, and moves lastTime on by those steps; returns whether any
+    /// came back. With full points lastTime just follows the time.
+    /// </summary>
+    private bool RecoverPoints(Character pc, ref int current, int max, ref string lastTime, System.DateTime now)
+    {
+        if (current >= max)
+        {
+            lastTime = now.ToString();
+            return false;
+        }
+
+        bool resting = pc.charStatus == "restopen" || pc.charStatus == "restinn";
+        System.DateTime from = System.DateTime.Parse(lastTime);
+        if (resting)
+        {
+            System.DateTime restStart = System.DateTime.Parse(pc.charStatusStartTime);
+            if (restStart > from)
+            {
+                from = restStart;
+            }
+        }
+
+        int intervals = (int)((now - from).TotalMinutes / recoveryInterval);
+        if (intervals <= 0)
+        {
+            return false;
+        }
+        int perInterval = pc.charStatus == "restinn" ? 4 : resting ? 2 : 1;
+        current = System.Math.Min(max, current + intervals * perInterval);
+        lastTime = from.AddMinutes(intervals * recoveryInterval).ToString();
+        return true;
     }
 
     /// <summary>

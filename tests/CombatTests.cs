@@ -67,6 +67,9 @@ public class CombatTests
             Assert.Equal(0, chm.pc.currentHP);
             Assert.Equal("uncon", chm.pc.charStatus);
             Assert.EndsWith("knocks you unconscious.", game.Text("endText"));
+            VoxelBusters.NativePlugins.CrossPlatformNotification alert = VoxelBusters.NativePlugins.NPBinding.NotificationService.Scheduled.Last();
+            Assert.Equal("Aldo has recovered consciousness.", alert.AlertBody);
+            Assert.InRange((alert.FireDate - System.DateTime.Now).TotalMinutes, GameBoss.unconRecoveryTime - 1, GameBoss.unconRecoveryTime);
 
             game.Do("press CombatManager.ContinueButton", "wait 1.1", "tap " + mob["objectId"], "wait 0.1");
             Assert.Equal("You are unconscious and can't do that right now.", game.Popup);
@@ -133,7 +136,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void RageResistsAndEndsWithTheFight()
+    public void RageResistsAndOutlastsTheFight()
     {
         using (GameRun game = new GameRun())
         {
@@ -165,8 +168,13 @@ public class CombatTests
 
             mob.currentHP = 1;
             FightToTheEnd(game);
+            game.Do("press CombatManager.ContinueButton", "wait 1.1");
+            Assert.Contains("ExploreManager/hudCanvas/timerArea/timerText: <b><i>Raging!</i></b>", game.Show());
+            GameBoss.rageStart = System.DateTime.UtcNow.AddMinutes(-GameBoss.rageDuration - 1);
+            game.Do("wait 0.1");
             Assert.False(GameBoss.isRaging);
             Assert.Empty(chm.pc.tempResistances);
+            Assert.Equal("Your rage subsides.", game.Popup);
         }
     }
 }

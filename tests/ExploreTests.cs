@@ -194,6 +194,40 @@ public class ExploreTests
     }
 
     [Fact]
+    public void SpellPointsAndBattleRageComeBack()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.EnterExplore();
+            chm.pc.maxSpellPoints = 5;
+            chm.pc.currentSpellPoints = 0;
+            chm.pc.charLastSPRecoveryTime = DateTime.UtcNow.AddMinutes(-GameBoss.recoveryInterval * 2 - 1).ToString();
+            CharAbility rage = new CharAbility { abilityShortName = "battle rage 1", abilityCountCurrent = 1, abilityCountMax = 1, characterId = chm.pc };
+            chm.ability.Add(rage);
+            int scheduled = VoxelBusters.NativePlugins.NPBinding.NotificationService.Scheduled.Count;
+            Assert.True(chm.StartCharacterRage());
+            chm.StopCharacterRage();
+
+            GameBoss.instance.CheckForRecovery();
+            Assert.Equal(2, chm.pc.currentSpellPoints);
+            Assert.False(chm.StartCharacterRage());
+
+            rage.abilityLastUsed = DateTime.UtcNow.AddMinutes(-GameBoss.rageRecoveryTime - 1).ToString();
+            GameBoss.instance.CheckForRecovery();
+            Assert.Equal(string.Empty, rage.abilityLastUsed);
+            game.Do("wait 0.2");
+            Assert.Equal(2, (int)game.Rows("Character").Single()["currentSpellPoints"]);
+            JObject stored = game.Rows("CharAbility").Single(r => (string)r["abilityShortName"] == "battle rage 1");
+            Assert.Equal(1, (int)stored["abilityCountCurrent"]);
+            Assert.False(string.IsNullOrEmpty((string)stored["abilityLastRecovered"]));
+
+            Assert.True(chm.StartCharacterRage());
+            Assert.False(string.IsNullOrEmpty(rage.abilityLastUsed));
+            Assert.Equal(scheduled + 2, VoxelBusters.NativePlugins.NPBinding.NotificationService.Scheduled.Count);
+        }
+    }
+
+    [Fact]
     public void NotificationQueueShowsBigFirstThenAtMostThree()
     {
         using (GameRun game = new GameRun())
