@@ -588,6 +588,15 @@ public class GameBoss : MonoBehaviour
         return armor != null && armor.armType == "Shields";
     }
 
+    /// <summary>
+    /// Armour and shields are worn only with the proficiency their armType names.
+    /// </summary>
+    private bool IsProficient(string shortName)
+    {
+        ArmorStats armor = DataManager.instance.GetArmorData(shortName);
+        return armor != null && chm.pc.armorProficiencies.Contains(armor.armType);
+    }
+
     private int WeaponHands(string shortName)
     {
         if (string.IsNullOrEmpty(shortName))
@@ -599,11 +608,12 @@ public class GameBoss : MonoBehaviour
     }
 
     /// <summary>
-    /// Wears held armour that is not a shield, freeing the armour worn before.
+    /// Wears held armour that is not a shield and that the character is proficient with, freeing
+    /// the armour worn before.
     /// </summary>
     public bool ChangeArmor(string shortName)
     {
-        if (!IsHeld(shortName, "armor") || IsShield(shortName) || chm.pc.bodyItem == shortName)
+        if (!IsHeld(shortName, "armor") || IsShield(shortName) || !IsProficient(shortName) || chm.pc.bodyItem == shortName)
         {
             return false;
         }
@@ -622,14 +632,14 @@ public class GameBoss : MonoBehaviour
     /// <summary>
     /// Puts a held weapon or shield in "primaryHand" or "offHand". A two-handed weapon fills both
     /// hands, so the other hand is freed; a one-handed item frees a two-handed weapon held in the
-    /// other hand. One item held once can't be in both hands.
+    /// other hand. One item held once can't be in both hands. A shield needs its proficiency.
     /// </summary>
     public bool ChangeHandItem(string shortName, string bodyLocation)
     {
         string otherLocation = bodyLocation == "primaryHand" ? "offHand" : "primaryHand";
         string current = Slot(bodyLocation);
         string other = Slot(otherLocation);
-        bool held = IsHeld(shortName, "weapon") || (IsHeld(shortName, "armor") && IsShield(shortName));
+        bool held = IsHeld(shortName, "weapon") || (IsHeld(shortName, "armor") && IsShield(shortName) && IsProficient(shortName));
         if (!held || current == shortName || (other == shortName && chm.GetItemCountByShortName(shortName) < 2))
         {
             return false;
@@ -736,8 +746,8 @@ public class GameBoss : MonoBehaviour
 
     /// <summary>
     /// Worn armour gives its armACBonus plus the Dex modifier up to the armour's
-    /// dexterityModifierMax; unarmoured it is 10 plus the Dex modifier. A shield in a hand adds its
-    /// armACBonus.
+    /// dexterityModifierMax; unarmoured it is 10 plus the Dex modifier. A shield adds its armACBonus
+    /// once, in either hand or both, and each magic item worn adds its effect amount.
     /// </summary>
     public int GetCharAC()
     {
@@ -750,11 +760,16 @@ public class GameBoss : MonoBehaviour
         {
             ac = armor.armACBonus + System.Math.Min(dexMod, armor.dexterityModifierMax);
         }
-        foreach (string hand in new string[] { pc.primaryHandItem, pc.offHandItem })
+        string shield = IsShield(pc.primaryHandItem) ? pc.primaryHandItem : IsShield(pc.offHandItem) ? pc.offHandItem : null;
+        if (shield != null)
         {
-            if (!string.IsNullOrEmpty(hand) && IsShield(hand))
+            ac += DataManager.instance.GetArmorData(shield).armACBonus;
+        }
+        foreach (string magicItem in new string[] { pc.magicSlot1, pc.magicSlot2, pc.magicSlot3 })
+        {
+            if (!string.IsNullOrEmpty(magicItem))
             {
-                ac += DataManager.instance.GetArmorData(hand).armACBonus;
+                ac += DataManager.instance.GetMagicItemEffectAmount(magicItem);
             }
         }
         return ac;

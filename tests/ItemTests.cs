@@ -27,6 +27,7 @@ public class ItemTests
         {
             game.EnterExplore();
             foreach (string item in new[] { "studded leather", "greataxe", "shield", "ring of protection" }) chm.AdjustInventoryByShortName(item, 1);
+            chm.pc.AddToList("armorProficiencies", "Shields");
             game.Do("press ExpMainMenu.OpenMainMenu", "press ExpMainMenu.CharInfoButton");
             Assert.Equal("14", game.Text("charInfoAC"));
             game.Do("press ExpMainMenu.CloseButton2", "press ExpMainMenu.EquipButton");
@@ -53,6 +54,7 @@ public class ItemTests
             game.Do("press ExpMainMenu/mainCanvas/equipScreen/equipMagicItem1/listItemNoDescFrame(Clone)/itemButton");
             game.PickAndAct("Ring of Protection");
             Assert.Equal("Ring of Protection", game.Text("equipMagicItem1/listItemNoDescFrame(Clone)/itemName"));
+            Assert.Equal(18, GameBoss.instance.GetCharAC());
             game.Do("press ExpMainMenu/mainCanvas/equipScreen/equipMagicItem2/listItemNoDescFrame(Clone)/itemButton");
             Assert.DoesNotContain(game.Show(), l => l.Contains("selectItemScreenContent") && l.EndsWith("Ring of Protection"));
             game.Do("press ExpMainMenu.CloseButton2", "press ExpMainMenu/mainCanvas/equipScreen/equipMagicItem1/listItemNoDescFrame(Clone)/itemButton");
@@ -65,6 +67,28 @@ public class ItemTests
             JObject saved = game.Rows("Character").Single();
             Assert.Equal("studded leather", (string)saved["bodyItem"]);
             Assert.Equal("shield", (string)saved["offHandItem"]);
+        }
+    }
+
+    [Fact]
+    public void ArmourNeedsItsProficiencyAndAShieldCountsOnce()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.EnterExplore();
+            chm.AdjustInventoryByShortName("scale mail", 1);
+            chm.AdjustInventoryByShortName("shield", 2);
+            Assert.False(GameBoss.instance.ChangeArmor("scale mail"));
+            Assert.False(GameBoss.instance.ChangeHandItem("shield", "offHand"));
+            Assert.Equal("leather armor", chm.pc.bodyItem);
+
+            chm.pc.AddToList("armorProficiencies", "Medium Armor");
+            chm.pc.AddToList("armorProficiencies", "Shields");
+            Assert.True(GameBoss.instance.ChangeArmor("scale mail"));
+            Assert.True(GameBoss.instance.ChangeHandItem("shield", "offHand"));
+            Assert.True(GameBoss.instance.ChangeHandItem("shield", "primaryHand"));
+            game.Do("press ExpMainMenu.OpenMainMenu", "press ExpMainMenu.CharInfoButton");
+            Assert.Equal((14 + System.Math.Min(2, GameCalc.StatMod(chm.pc.charDexBase)) + 2).ToString(), game.Text("charInfoAC"));
         }
     }
 
