@@ -45,7 +45,8 @@ public class Leaderboard : MonoBehaviour
                 leadersDone = true;
             });
 
-        new ParseQuery<CharRecord>().WhereEqualTo("thisWeek", chm.instance.GetCurrentWeek()).OrderByDescending("totalKillsWeek").Limit(leaderCount)
+        // Records of deleted characters are dropped here, so the query itself takes no limit.
+        new ParseQuery<CharRecord>().WhereEqualTo("thisWeek", chm.instance.GetCurrentWeek()).OrderByDescending("totalKillsWeek")
             .Include("characterId").FindAsync().ContinueWith(t =>
             {
                 if (!t.IsFaulted)
@@ -54,7 +55,7 @@ public class Leaderboard : MonoBehaviour
                     foreach (CharRecord record in t.Result)
                     {
                         Character character = record.characterId as Character;
-                        if (character != null && character.charStatus != "deleted")
+                        if (character != null && character.charStatus != "deleted" && weekly.Count < leaderCount)
                         {
                             weekly.Add(new Dictionary<string, object> {
                                 { "playerId", character.playerId.ObjectId },

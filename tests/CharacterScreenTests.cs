@@ -156,6 +156,8 @@ public class CharacterScreenTests
                 ((JObject)data["CharRecord"])["rec" + i] = Row("characterId", Pointer("Character", "other" + i), "thisWeek", week, "totalKillsWeek", i);
             }
             ((JObject)data["CharRecord"])["old"] = Row("characterId", Pointer("Character", "other1"), "thisWeek", week - 1, "totalKillsWeek", 99);
+            ((JObject)data["Character"])["gone"] = Row("charName", "Gone", "charXP", 99000, "charStatus", "deleted", "playerId", Pointer("_User", "user0"));
+            ((JObject)data["CharRecord"])["goneRec"] = Row("characterId", Pointer("Character", "gone"), "thisWeek", week, "totalKillsWeek", 50);
             game.Data = data;
             chm.record.totalKillsWeek = 4;
 
@@ -167,6 +169,7 @@ public class CharacterScreenTests
             game.Do("press ExpMainMenu.weeklyVictoriesButton", "wait 0.1");
             Assert.Equal("Victories", game.Text("listScreenCol3"));
             Assert.Equal("10", game.Text("listScreenContent/leaderItem(Clone)#1/valueText"));
+            Assert.Equal("1", game.Text("listScreenContent/leaderItem(Clone)#10/valueText"));
             Assert.Equal("<b>Aldo</b>", game.Text("listScreenContent/leaderItem(Clone)#11/nameText"));
         }
     }

@@ -55,6 +55,34 @@ public class CombatTests
     }
 
     [Fact]
+    public void AMobDefeatedPastTheFirstHundredRowsStaysGone()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.EnterExplore();
+            JObject data = game.Data;
+            JObject rows = new JObject();
+            for (int i = 0; i < 100; i++)
+                rows["far" + i] = new JObject { ["itemShortName"] = "wolf", ["itemType"] = "mob", ["itemStatus"] = "inactive",
+                    ["location"] = new JObject { ["__type"] = "GeoPoint", ["latitude"] = 0, ["longitude"] = 0 } };
+            foreach (JProperty row in ((JObject)data["GeoMob"]).Properties()) rows[row.Name] = row.Value;
+            data["GeoMob"] = rows;
+            game.Data = data;
+            chm.pc.maxHP = chm.pc.currentHP = 500;
+            JObject mob = StartFight(game);
+            FightToTheEnd(game);
+            game.Do("press CombatManager.ContinueButton", "wait 1.1");
+            Assert.Equal("inactive", (string)game.Rows("GeoMob").Single(r => (string)r["objectId"] == (string)mob["objectId"])["itemStatus"]);
+
+            game.Restart();
+            game.SignIn();
+            game.Do("press CharacterSelectionMenu.SelectCharacter 1", "wait 3.5");
+            game.WaitForSpawns();
+            Assert.Null(GameObject.Find((string)mob["objectId"]));
+        }
+    }
+
+    [Fact]
     public void LosingLeavesTheCharacterUnconscious()
     {
         using (GameRun game = new GameRun())

@@ -426,7 +426,7 @@ namespace Parse
 
         public Task<T> GetAsync(string objectId)
         {
-            T found = new ParseQuery<T>(this, row => true).Run().FirstOrDefault(o => o.ObjectId == objectId);
+            T found = new ParseQuery<T>(this, null) { limit = int.MaxValue }.Run().FirstOrDefault(o => o.ObjectId == objectId);
             return found != null ? Task.FromResult(found)
                 : Task.FromException<T>(new ParseException(ParseException.ErrorCode.ObjectNotFound, "Object not found."));
         }
