@@ -34,10 +34,13 @@ public class GameBoss : MonoBehaviour
     /// </summary>
     public static string characterVersion = "0.2.4";
 
+    /// <summary>
+    /// The newest version released, from the backend's config.
+    /// </summary>
     public static string currentProdVersion = "0.2.4";
 
     /// <summary>
-    /// Message of the day; "nothing" means there is none.
+    /// Message of the day, from the backend's config; "nothing" means there is none.
     /// </summary>
     public static string motd = "nothing";
 
@@ -180,6 +183,17 @@ public class GameBoss : MonoBehaviour
 
         Input.location.Start();
         LoadSettings();
+
+        // The message of the day and the newest version come from the backend's config; without
+        // an answer they keep the values above.
+        ParseConfig.GetAsync().ContinueWith(t =>
+        {
+            if (!t.IsFaulted)
+            {
+                motd = t.Result.Get<string>("motd");
+                currentProdVersion = t.Result.Get<string>("currentProdVersion");
+            }
+        });
 
         StartCoroutine(LoadGame());
     }

@@ -228,6 +228,27 @@ public class ExploreTests
     }
 
     [Fact]
+    public void TheMessageOfTheDayAndANewerVersionComeFromTheBackendConfig()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.EnterExplore();
+            Assert.DoesNotContain(game.Show(), l => l.Contains("notifyTitle: Hey There!"));
+
+            JObject data = game.Data;
+            data["_Config"]["motd"] = "Double gold this weekend!";
+            data["_Config"]["currentProdVersion"] = "9.0.0";
+            game.Data = data;
+            game.Restart();
+            game.SignIn();
+            game.Do("press CharacterSelectionMenu.SelectCharacter 1", "wait 3.5");
+            List<string> screen = game.Show();
+            Assert.Single(screen, l => l.EndsWith("/notifyMessage: Double gold this weekend!"));
+            Assert.Single(screen, l => l.EndsWith("/notifyMessage: A newer version of the game is available. Please update!"));
+        }
+    }
+
+    [Fact]
     public void NotificationQueueShowsBigFirstThenAtMostThree()
     {
         using (GameRun game = new GameRun())

@@ -1,6 +1,7 @@
-// Stand-in for the Parse backend and its client SDK: a local server that keeps users and
-// objects in one JSON data file (ParseServer.DataFile; a new file starts from parse-seed.json),
-// and the client classes the game calls. Calls answer at once with completed tasks.
+// Stand-in for the Parse backend and its client SDK: a local server that keeps users, objects
+// and the app config (under "_Config") in one JSON data file (ParseServer.DataFile; a new file
+// starts from parse-seed.json), and the client classes the game calls. Calls answer at once with
+// completed tasks.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -429,6 +430,27 @@ namespace Parse
             T found = new ParseQuery<T>(this, null) { limit = int.MaxValue }.Run().FirstOrDefault(o => o.ObjectId == objectId);
             return found != null ? Task.FromResult(found)
                 : Task.FromException<T>(new ParseException(ParseException.ErrorCode.ObjectNotFound, "Object not found."));
+        }
+    }
+
+    /// <summary>The app's config, kept in the data file under "_Config".</summary>
+    public class ParseConfig
+    {
+        readonly JObject values;
+
+        ParseConfig(JObject values) { this.values = values; }
+
+        public static Task<ParseConfig> GetAsync()
+        {
+            return ParseServer.NotAnswering ? new TaskCompletionSource<ParseConfig>().Task
+                : Task.FromResult(new ParseConfig(ParseServer.Load()["_Config"] as JObject ?? new JObject()));
+        }
+
+        /// <summary>Throws KeyNotFoundException for a key the config lacks.</summary>
+        public T Get<T>(string key)
+        {
+            if (values[key] == null) throw new KeyNotFoundException(key);
+            return values[key].ToObject<T>();
         }
     }
 
