@@ -1,11 +1,23 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>The combat scene: CombatManager's screens, the dice on their table, and its prefabs.</summary>
 public static partial class Scenes
 {
-    /// <summary>A six-sided die: a box with a DieValue trigger on each face, resting off the table.</summary>
-    static SillyDice Die(int index, int[] faces, Vector3 start)
+    static readonly Vector3[] cubeSides = { new Vector3(0, 0.5f, 0), new Vector3(0, -0.5f, 0), new Vector3(0.5f, 0, 0), new Vector3(-0.5f, 0, 0), new Vector3(0, 0, 0.5f), new Vector3(0, 0, -0.5f) };
+
+    /// <summary>The face centres of a twenty-sided die; face i + 10 is opposite face i.</summary>
+    static Vector3[] TwentySides()
+    {
+        float p = (1 + Mathf.Sqrt(5)) / 2, q = 1 / p;
+        Vector3[] half = { new Vector3(1, 1, 1), new Vector3(1, 1, -1), new Vector3(1, -1, 1), new Vector3(-1, 1, 1), new Vector3(0, q, p),
+            new Vector3(0, q, -p), new Vector3(q, p, 0), new Vector3(-q, p, 0), new Vector3(p, 0, q), new Vector3(-p, 0, q) };
+        return half.Select(v => v * (0.5f / v.magnitude)).Concat(half.Select(v => v * (-0.5f / v.magnitude))).ToArray();
+    }
+
+    /// <summary>A die: a body with a DieValue trigger on each face (faces[i] on sides[i]), resting off the table.</summary>
+    static SillyDice Die(int index, int[] faces, Vector3[] sides, Vector3 start)
     {
         GameObject go = new GameObject("die" + index);
         go.transform.position = start;
@@ -13,8 +25,7 @@ public static partial class Scenes
         go.AddComponent<Rigidbody>().useGravity = false;
         go.AddComponent<AudioSource>();
         go.AddComponent<MeshRenderer>();
-        Vector3[] sides = { new Vector3(0, 0.5f, 0), new Vector3(0, -0.5f, 0), new Vector3(0.5f, 0, 0), new Vector3(-0.5f, 0, 0), new Vector3(0, 0, 0.5f), new Vector3(0, 0, -0.5f) };
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < faces.Length; i++)
         {
             GameObject face = Child(go.transform, "face" + faces[i]);
             face.transform.localPosition = sides[i];
@@ -41,12 +52,14 @@ public static partial class Scenes
         table.AddComponent<BoxCollider>().size = new Vector3(60, 1, 60);
 
         CombatManager combat = Script<CombatManager>("CombatManager");
-        combat.attackDie = Die(0, new[] { 20, 1, 16, 5, 12, 8 }, new Vector3(0, -91.2f, -35));
-        Die(1, new[] { 6, 1, 5, 2, 4, 3 }, new Vector3(-7.4f, -91.2f, -38.5f)).gameObject.SetActive(false);
-        Die(2, new[] { 6, 1, 5, 2, 4, 3 }, new Vector3(9.9f, -91.2f, -34.1f)).gameObject.SetActive(false);
+        int[] twenty = Enumerable.Range(1, 10).Concat(Enumerable.Range(11, 10).Reverse()).ToArray();
+        combat.attackDie = Die(0, twenty, TwentySides(), new Vector3(0, -91.2f, -35));
+        Die(1, new[] { 6, 1, 5, 2, 4, 3 }, cubeSides, new Vector3(-7.4f, -91.2f, -38.5f)).gameObject.SetActive(false);
+        Die(2, new[] { 6, 1, 5, 2, 4, 3 }, cubeSides, new Vector3(9.9f, -91.2f, -34.1f)).gameObject.SetActive(false);
 
         MobInfoItem mobInfo = PrefabScript<MobInfoItem>("mobInfoItem");
         mobInfo.mobStatusImage.SetActive(false);
+        mobInfo.mobHealth.maxValue = 100;
         combat.mobInfoPrefab = mobInfo.gameObject;
         combat.activeSpellPrefab = PrefabScript<ActiveSpellItem>("activeSpellItem").gameObject;
         combat.listItemPrefab = ListRow("combatListItem");

@@ -79,6 +79,7 @@ public static partial class Scenes
         Fill(explore, explore.popupCanvas.transform, "popupText", "okButton", "exploreButton", "fightButton", "leaveButton");
         Fill(explore, explore.exploreButton.transform, "exploreButtonText");
         Fill(explore, explore.hudCanvas.transform, "playerHealth", "playerXPtoLevel", "devInfoBox", "timerArea");
+        explore.playerHealth.maxValue = explore.playerXPtoLevel.maxValue = 100;
         Fill(explore, explore.timerArea.transform, "timerText", "timerTime");
         Fill(explore, explore.loadingPanel.transform, "panelText");
         explore.uiCanvasGroup = explore.uiCanvas.AddComponent<CanvasGroup>();
@@ -134,7 +135,9 @@ public static partial class Scenes
         menu.gridItemPrefab = PrefabScript<GridItem>("gridItem").gameObject;
         menu.leaderPrefab = PrefabScript<LeaderItem>("leaderItem").gameObject;
         AwardGrid awardCell = PrefabScript<AwardGrid>("awardGrid");
-        awardCell.awardDetailPrefab = PrefabScript<AwardDetail>("awardDetail").gameObject;
+        AwardDetail awardDetail = PrefabScript<AwardDetail>("awardDetail");
+        awardDetail.awardProgress.maxValue = 100;
+        awardCell.awardDetailPrefab = awardDetail.gameObject;
         menu.awardGridPrefab = awardCell.gameObject;
 
         Fill(menu, null, "mainCanvas");
@@ -178,6 +181,10 @@ public static partial class Scenes
             { "closeButton", "CloseButton2" } };
         for (int i = 0; i < buttons.GetLength(0); i++)
             Wire(((GameObject)typeof(ExpMainMenu).GetField(buttons[i, 0]).GetValue(menu)).GetComponent<Button>(), menu, buttons[i, 1]);
+        // the developer tools start hidden, as BuildMainMenu leaves them with devMode off
+        foreach (GameObject devButton in new[] { menu.recoverCharButton, menu.increaseXPButton, menu.increaseGoldButton, menu.saveButton,
+            menu.itemsButton, menu.devInfoButton, menu.localNotifyButton })
+            devButton.SetActive(false);
         menu.settingsSFXon.onValueChanged.AddListener(menu.ToggleSFXOn);
         menu.settingsSFXvibrate.onValueChanged.AddListener(menu.ToggleSFXVibrate);
         menu.settingsMusicon.onValueChanged.AddListener(menu.ToggleMusicOn);

@@ -226,6 +226,8 @@ public class CharacterScreenTests
         using (GameRun game = new GameRun())
         {
             game.EnterExplore();
+            game.Do("press ExpMainMenu.LevelUpButton");
+            Assert.DoesNotContain(game.Show(), l => l.EndsWith("mainMenu/increaseGoldButton"));
             game.Do("press ExpMainMenu.OpenMainMenu");
             Assert.DoesNotContain(game.Show(), l => l.EndsWith("mainMenu/increaseGoldButton"));
 

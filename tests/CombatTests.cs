@@ -119,7 +119,7 @@ public class CombatTests
             game.Do("press CombatManager/combatCanvas/dicePanel/rollButton");
             SillyDice die = CombatManager.instance.attackDie;
             for (int i = 0; i < 40 && !die.valueRecorded; i++) game.Do("wait 0.25");
-            Assert.Contains(die.value, new[] { 1, 5, 8, 12, 16, 20 });
+            Assert.InRange(die.value, 1, 20);
             Assert.Contains("You roll " + die.value + " (", game.Text("CombatManager/combatCanvas/combatLog"));
             Assert.False(CombatManager.instance.dicePanel.activeSelf);
         }

@@ -1,5 +1,6 @@
 // Stand-in for Unity's rigidbody simulation: gravity, velocity and spin, and coming to rest on a
-// collider below. A body at rest is turned so that one of its faces points straight up.
+// collider below. A body at rest is turned so that the face nearest the top (the child object
+// whose direction from the body's centre points most upward) points straight up.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -42,12 +43,26 @@ namespace UnityEngine
                 {
                     body.velocity = Vector3.zero;
                     body.angularVelocity = Vector3.zero;
-                    Vector3 e = t.eulerAngles;
-                    t.eulerAngles = new Vector3(Snap(e.x), e.y, Snap(e.z));
+                    Vector3 top = Vector3.zero;
+                    for (int i = 0; i < t.childCount; i++)
+                    {
+                        Vector3 d = t.GetChild(i).position - t.position;
+                        if (d.magnitude > 0 && (top.magnitude == 0 || d.y / d.magnitude > top.y / top.magnitude)) top = d;
+                    }
+                    if (top.magnitude > 0) t.rotation = TurnUp(top) * t.rotation;
                 }
             }
         }
 
-        static float Snap(float angle) { return (float)System.Math.Round(angle / 90f) * 90f; }
+        /// <summary>The turn that points that direction straight up.</summary>
+        static Quaternion TurnUp(Vector3 direction)
+        {
+            Vector3 f = direction * (1 / direction.magnitude);
+            Vector3 axis = new Vector3(-f.z, 0, f.x);
+            if (axis.magnitude < 1e-6f) return f.y > 0 ? Quaternion.identity : new Quaternion(1, 0, 0, 0);
+            float half = (float)System.Math.Acos(Mathf.Max(-1, Mathf.Min(1, f.y))) / 2;
+            axis = axis * (Mathf.Sin(half) / axis.magnitude);
+            return new Quaternion(axis.x, axis.y, axis.z, Mathf.Cos(half));
+        }
     }
 }

@@ -75,12 +75,16 @@ namespace UnityEngine.UI
     {
         float current;
 
-        /// <summary>A change calls onValueChanged, which the scene wires.</summary>
+        public float minValue { get; set; } = 0f;
+        public float maxValue { get; set; } = 1f;
+
+        /// <summary>Kept within minValue..maxValue; a change calls onValueChanged, which the scene wires.</summary>
         public virtual float value
         {
             get { return current; }
             set
             {
+                value = Mathf.Max(minValue, Mathf.Min(maxValue, value));
                 if (current == value) return;
                 current = value;
                 onValueChanged.Invoke();
