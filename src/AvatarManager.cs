@@ -11,8 +11,6 @@ public class AvatarManager : MonoBehaviour
     public MeshRenderer hairRenderer;
     public MeshRenderer earsRenderer;
 
-    private static bool animatorSet = false;
-
     void Start()
     {
         CharAvatar avatar = chm.avatar;
@@ -30,8 +28,10 @@ public class AvatarManager : MonoBehaviour
         MrAnimator.SetPlayerModel(playerModel);
     }
 
+    /// <summary>
+    /// MrAnimator reports that it holds the model; nothing here waits on it.
+    /// </summary>
     public static void UpdateAnimatorSet(bool isSet)
     {
-        animatorSet = isSet;
     }
 }

@@ -64,7 +64,7 @@ public class CombatManager : MonoBehaviour
         return isAwake;
     }
 
-    private string L(string key)
+    private string GetLocalizedValue(string key)
     {
         return LocalizationManager.instance.GetLocalizedValue(key);
     }
@@ -105,19 +105,19 @@ public class CombatManager : MonoBehaviour
         combatCanvas.SetActive(true);
 
         combatLog.text = string.Empty;
-        Log(string.Format(L("combatStart"), mob.mobName));
+        Log(string.Format(GetLocalizedValue("combatStart"), mob.mobName));
         UpdatePlayerStatus();
 
         int playerInitiative = GameCalc.DiceRoll(1, 20, chm.pc.charInitMod);
         int mobInitiative = GameCalc.DiceRoll(1, 20, 0);
         if (playerInitiative >= mobInitiative)
         {
-            Log(L("combatPlayerFirst"));
+            Log(GetLocalizedValue("combatPlayerFirst"));
             actionPanel.SetActive(true);
         }
         else
         {
-            Log(string.Format(L("combatMobFirst"), mob.mobName));
+            Log(string.Format(GetLocalizedValue("combatMobFirst"), mob.mobName));
             MobTurn();
         }
     }
@@ -190,12 +190,12 @@ public class CombatManager : MonoBehaviour
                 dice *= 2;
             }
             int damage = Math.Max(1, GameCalc.DiceRoll(dice, size, statMod));
-            Log(string.Format(L("combatPlayerHit"), roll, toHit, damage));
+            Log(string.Format(GetLocalizedValue("combatPlayerHit"), roll, toHit, damage));
             DamageMob(damage);
         }
         else
         {
-            Log(string.Format(L("combatPlayerMiss"), roll, toHit));
+            Log(string.Format(GetLocalizedValue("combatPlayerMiss"), roll, toHit));
         }
         EndPlayerTurn();
     }
@@ -231,17 +231,17 @@ public class CombatManager : MonoBehaviour
             if (chm.pc.tempResistances.Contains(mob.mobDamageType) || chm.pc.Resistances.Contains(mob.mobDamageType))
             {
                 damage = damage / 2;
-                Log(string.Format(L("combatMobHitResisted"), mob.mobName, damage));
+                Log(string.Format(GetLocalizedValue("combatMobHitResisted"), mob.mobName, damage));
             }
             else
             {
-                Log(string.Format(L("combatMobHit"), mob.mobName, damage));
+                Log(string.Format(GetLocalizedValue("combatMobHit"), mob.mobName, damage));
             }
             chm.pc.currentHP = Math.Max(0, chm.pc.currentHP - damage);
         }
         else
         {
-            Log(string.Format(L("combatMobMiss"), mob.mobName));
+            Log(string.Format(GetLocalizedValue("combatMobMiss"), mob.mobName));
         }
 
         UpdatePlayerStatus();
@@ -283,11 +283,11 @@ public class CombatManager : MonoBehaviour
         if (spell.spellEffect == "heal")
         {
             chm.pc.currentHP = Math.Min(chm.pc.maxHP, chm.pc.currentHP + amount);
-            Log(string.Format(L("combatSpellHeal"), spell.itemName, amount));
+            Log(string.Format(GetLocalizedValue("combatSpellHeal"), spell.itemName, amount));
         }
         else
         {
-            Log(string.Format(L("combatSpellDamage"), spell.itemName, amount));
+            Log(string.Format(GetLocalizedValue("combatSpellDamage"), spell.itemName, amount));
             DamageMob(amount);
         }
         EndPlayerTurn();
@@ -322,7 +322,7 @@ public class CombatManager : MonoBehaviour
         ClearChildren(itemScreen);
         useScreen.SetActive(false);
         ClearChildren(useContent);
-        Log(L("combatItemUsed"));
+        Log(GetLocalizedValue("combatItemUsed"));
         EndPlayerTurn();
     }
 
@@ -330,11 +330,11 @@ public class CombatManager : MonoBehaviour
     {
         if (chm.StartCharacterRage())
         {
-            Log(L("combatRage"));
+            Log(GetLocalizedValue("combatRage"));
         }
         else
         {
-            RemotePopUpMessage(L("combatRageNotReady"));
+            RemotePopUpMessage(GetLocalizedValue("combatRageNotReady"));
         }
     }
 
@@ -393,7 +393,7 @@ public class CombatManager : MonoBehaviour
         if (drop != null)
         {
             chm.AdjustInventoryByShortName(drop, 1);
-            dropText = string.Format(L("combatDrop"), DataManager.instance.GetItemNameByShortName(drop));
+            dropText = string.Format(GetLocalizedValue("combatDrop"), DataManager.instance.GetItemNameByShortName(drop));
         }
         if (!chm.pc.knownMobs.Contains(mob.mobShortName))
         {
@@ -408,7 +408,7 @@ public class CombatManager : MonoBehaviour
         ExploreManager.instance.UpdateLevelUpState();
 
         result = "victory";
-        endText.text = string.Format(L("combatVictory"), mob.mobName, mob.mobXP, gold, dropText);
+        endText.text = string.Format(GetLocalizedValue("combatVictory"), mob.mobName, mob.mobXP, gold, dropText);
         endPanel.SetActive(true);
     }
 
@@ -436,10 +436,10 @@ public class CombatManager : MonoBehaviour
         chm.pc.charStatusStartTime = DateTime.UtcNow.ToString();
         chm.StopCharacterRage();
         chm.instance.SaveChar();
-        MrNotifier.MNCreateLocalNotification(GameBoss.unconRecoveryTime * 60, string.Format(L("alertUnconRecovery"), chm.pc.charName));
+        MrNotifier.MNCreateLocalNotification(GameBoss.unconRecoveryTime * 60, string.Format(GetLocalizedValue("alertUnconRecovery"), chm.pc.charName));
 
         result = string.Empty;
-        endText.text = string.Format(L("combatDefeat"), mob.mobName);
+        endText.text = string.Format(GetLocalizedValue("combatDefeat"), mob.mobName);
         endPanel.SetActive(true);
     }
 

@@ -111,7 +111,6 @@ public class GameBoss : MonoBehaviour
 
     // The mob handed to combat
     public static MobItem combatMob;
-    public static GOData combatMobData;
     public static string combatMobName = string.Empty;
     private static bool combatMobLoaded = false;
 
@@ -790,15 +789,15 @@ public class GameBoss : MonoBehaviour
     }
 
     /// <summary>
-    /// Hands the touched mob to combat: its map object's name (its GeoMob id), its GOData, and a
-    /// fresh copy of its catalogue entry at full hit points.
+    /// Hands the touched mob to combat: its map object's name (its GeoMob id), and a fresh copy of
+    /// the catalogue entry its GOData names, at full hit points.
     /// </summary>
     public void SetCombatMob(GameObject mob)
     {
         combatMobLoaded = false;
         combatMobName = mob.name;
-        combatMobData = mob.GetComponentInChildren<GOData>();
-        combatMob = JsonUtility.FromJson<MobItem>(JsonUtility.ToJson(DataManager.instance.GetMobData(combatMobData.ShortName)));
+        string shortName = mob.GetComponentInChildren<GOData>().ShortName;
+        combatMob = JsonUtility.FromJson<MobItem>(JsonUtility.ToJson(DataManager.instance.GetMobData(shortName)));
         combatMob.currentHP = combatMob.maxHP;
         combatMobLoaded = true;
     }

@@ -31,14 +31,12 @@ public class WeaponStats : IAllItems
     public int weaponHands;
 
     /// <summary>
-    /// A hit does damageDiceCount dice of damageDiceSize, of damageType. Proficiency in
+    /// A hit does damageDiceCount dice of damageDiceSize. Proficiency in
     /// weaponProficiency adds the proficiency bonus to hit.
     /// </summary>
     public int damageDiceCount;
 
     public int damageDiceSize;
-
-    public string damageType;
 
     public string weaponProficiency;
 

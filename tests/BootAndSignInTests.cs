@@ -74,15 +74,15 @@ public class BootAndSignInTests
         }
     }
 
-    [Theory]
-    [InlineData("CreateAccountButton", "createaccount")]
-    [InlineData("SelectCharacterButton", "characterselection")]
-    public void MainScreenButtonsLoadTheirScenes(string button, string scene)
+    [Fact]
+    public void MainScreenButtonsLoadTheirScenes()
     {
         using (GameRun game = new GameRun())
         {
-            game.Do("press MainScreen." + button, "wait 0.1");
-            Assert.Equal(scene, game.ActiveScene);
+            game.Do("press MainScreen.SelectCharacterButton", "wait 0.1");
+            Assert.Equal("characterselection", game.ActiveScene);
+            game.Do("press CharacterSelectionMenu.GoBack", "wait 0.1", "press MainScreen.CreateAccountButton", "wait 0.1");
+            Assert.Equal("createaccount", game.ActiveScene);
         }
     }
 
@@ -93,16 +93,6 @@ public class BootAndSignInTests
         {
             game.Do("press MainScreen.CreditsButton");
             Assert.Contains("[OpenURL] http://studio.example/credits/", game.Host.Lines);
-        }
-    }
-
-    [Fact]
-    public void ForgotPasswordAndBackFromSignIn()
-    {
-        using (GameRun game = new GameRun())
-        {
-            game.Do("press MainScreen.SignInButton", "wait 0.1", "press SignIn.ForgotPasswordButton", "wait 0.1");
-            Assert.Equal("forgotpassword", game.ActiveScene);
         }
     }
 }

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using VoxelBusters.NativePlugins;
 using Xunit;
 
 public class CharacterScreenTests
@@ -247,9 +246,8 @@ public class CharacterScreenTests
             Assert.Equal(10, chm.pc.charXP);
             Assert.Equal(1, chm.GetItemCountByShortName("greataxe"));
 
-            int before = NPBinding.NotificationService.Scheduled.Count;
             game.Do("press ExpMainMenu/mainCanvas/mainMenu/localNotifyButton");
-            Assert.Equal("Aldo has recovered consciousness.", NPBinding.NotificationService.Scheduled[before].AlertBody);
+            Assert.EndsWith(": Aldo has recovered consciousness.", game.Host.Lines.Last());
             game.Do("press ExpMainMenu/mainCanvas/mainMenu/devInfoButton");
             Assert.Contains("RMSRun = True", game.Text("justText"));
         }

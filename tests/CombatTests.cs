@@ -95,9 +95,10 @@ public class CombatTests
             Assert.Equal(0, chm.pc.currentHP);
             Assert.Equal("uncon", chm.pc.charStatus);
             Assert.EndsWith("knocks you unconscious.", game.Text("endText"));
-            VoxelBusters.NativePlugins.CrossPlatformNotification alert = VoxelBusters.NativePlugins.NPBinding.NotificationService.Scheduled.Last();
-            Assert.Equal("Aldo has recovered consciousness.", alert.AlertBody);
-            Assert.InRange((alert.FireDate - System.DateTime.Now).TotalMinutes, GameBoss.unconRecoveryTime - 1, GameBoss.unconRecoveryTime);
+            string alert = game.Host.Lines.Last(l => l.StartsWith("[Notification] "));
+            Assert.EndsWith(": Aldo has recovered consciousness.", alert);
+            System.DateTime fire = System.DateTime.ParseExact(alert.Split(" at ")[1].Substring(0, 20), "u", System.Globalization.CultureInfo.InvariantCulture);
+            Assert.InRange((fire - System.DateTime.Now).TotalMinutes, GameBoss.unconRecoveryTime - 1, GameBoss.unconRecoveryTime);
 
             game.Do("press CombatManager.ContinueButton", "wait 1.1", "tap " + mob["objectId"], "wait 0.1");
             Assert.Equal("You are unconscious and can't do that right now.", game.Popup);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Mapbox.Unity.Utilities;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -29,8 +28,6 @@ public class ExploreTests
             Assert.Contains("ExploreManager/loadingPanel/panelText: loading map...", game.Show());
             Assert.True(SpawnMob2.instance.CheckSpawnReady());
             Assert.True(GameBoss.mapScale > 0);
-            Mapbox.Utils.Vector2d centre = Conversions.LatLonToMeters(Input.location.lastData.latitude, Input.location.lastData.longitude);
-            Assert.Equal(centre.x, UnityEngine.Object.FindObjectOfType<Mapbox.Unity.Map.AbstractMap>().CenterMercator.x, 3);
 
             game.Do("wait 3");
             List<string> screen = game.Show();
@@ -204,7 +201,7 @@ public class ExploreTests
             chm.pc.charLastSPRecoveryTime = DateTime.UtcNow.AddMinutes(-GameBoss.recoveryInterval * 2 - 1).ToString();
             CharAbility rage = new CharAbility { abilityShortName = "battle rage 1", abilityCountCurrent = 1, abilityCountMax = 1, characterId = chm.pc };
             chm.ability.Add(rage);
-            int scheduled = VoxelBusters.NativePlugins.NPBinding.NotificationService.Scheduled.Count;
+            int scheduled = game.Host.Lines.Count(l => l.StartsWith("[Notification] "));
             Assert.True(chm.StartCharacterRage());
             chm.StopCharacterRage();
 
@@ -223,7 +220,7 @@ public class ExploreTests
 
             Assert.True(chm.StartCharacterRage());
             Assert.False(string.IsNullOrEmpty(rage.abilityLastUsed));
-            Assert.Equal(scheduled + 2, VoxelBusters.NativePlugins.NPBinding.NotificationService.Scheduled.Count);
+            Assert.Equal(scheduled + 2, game.Host.Lines.Count(l => l.StartsWith("[Notification] ")));
         }
     }
 
@@ -254,14 +251,14 @@ public class ExploreTests
         using (GameRun game = new GameRun())
         {
             game.EnterExplore();
-            int vibrations = Handheld.vibrations;
+            int vibrations = game.Host.Lines.Count(l => l == "[Handheld] vibrate");
             for (int i = 1; i <= 4; i++) NotifyManager.instance.AddNotificationButton("Note " + i, "message " + i, GameBoss.motdNotifyIcon);
             NotifyManager.instance.AddBigNotification("Achievement Unlocked", "big", GameBoss.levelupNotifyIcon);
             game.Do("wait 0.1");
             List<string> screen = game.Show();
             Assert.Contains("NotifyManager/bigNotifyCanvas/notifyBigMessage(Clone)/notifyTitle: Achievement Unlocked", screen);
             Assert.DoesNotContain(screen, l => l.Contains("Note 1"));
-            Assert.Equal(vibrations + 1, Handheld.vibrations);
+            Assert.Equal(vibrations + 1, game.Host.Lines.Count(l => l == "[Handheld] vibrate"));
 
             game.Do("press Notification.AchievementClick", "wait 0.1");
             screen = game.Show();

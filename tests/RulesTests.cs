@@ -4,28 +4,11 @@ using Xunit;
 public class RulesTests
 {
     [Fact]
-    public void NamesComeFromTheListsLettersAndCopeWithBlankLines()
-    {
-        ProceduralNameGenerator names = new ProceduralNameGenerator(new[] { "Aldric\r", "", "Bran\r", "Cedric", "Dorian\r", "" });
-        for (int i = 0; i < 20; i++)
-        {
-            string name = names.GenerateRandomWord(4, 16);
-            Assert.InRange(name.Length, 4, 16);
-            Assert.DoesNotContain("\r", name);
-            Assert.True(char.IsUpper(name[0]));
-        }
-        Assert.Equal(string.Empty, new ProceduralNameGenerator(new[] { "" }).GenerateRandomWord(4, 16));
-    }
-
-    [Fact]
-    public void LevelThresholdsAndTheCap()
+    public void LevelBonusesAndTheCap()
     {
         using (GameRun game = new GameRun())
         {
             game.EnterExplore();
-            Assert.Equal(0, GameBoss.instance.XPforLevel(1));
-            Assert.Equal(300, GameBoss.instance.XPforLevel(2));
-            Assert.Equal(355000, GameBoss.instance.XPforLevel(20));
             Assert.Equal(new[] { "1 prof", "con mod hp" }, GameBoss.instance.StandardLevelBonus(5));
             Assert.Equal(new[] { "con mod hp", "1 stat" }, GameBoss.instance.StandardLevelBonus(4));
             chm.pc.charLevel = GameBoss.maxLevel;

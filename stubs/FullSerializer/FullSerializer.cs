@@ -11,12 +11,8 @@ namespace FullSerializer
         internal fsData(JToken token) { this.token = token; }
     }
 
-    public struct fsResult
-    {
-        public Exception AsException;
-        public bool Succeeded { get { return AsException == null; } }
-        public bool Failed { get { return AsException != null; } }
-    }
+    /// <summary>The game does not read the result.</summary>
+    public struct fsResult { }
 
     public static class fsJsonParser
     {
@@ -25,17 +21,17 @@ namespace FullSerializer
 
     public class fsSerializer
     {
+        /// <summary>Data that does not fit leaves the instance as it was.</summary>
         public fsResult TryDeserialize<T>(fsData data, ref T instance)
         {
             try
             {
                 instance = data.token.ToObject<T>();
-                return new fsResult();
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                return new fsResult { AsException = e };
             }
+            return new fsResult();
         }
     }
 }

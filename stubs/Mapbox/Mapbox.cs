@@ -83,7 +83,7 @@ namespace Mapbox.Unity.Map
     public class AbstractMap : MonoBehaviour
     {
         /// <summary>World units per Mercator metre.</summary>
-        public float worldRelativeScale = 1f;
+        const float worldRelativeScale = 1f;
 
         Vector2d center;
         bool centred;

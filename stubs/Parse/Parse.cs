@@ -29,7 +29,7 @@ namespace Parse
 
     public class ParseException : Exception
     {
-        public enum ErrorCode { OtherCause = -1, InternalServerError = 1, ConnectionFailed = 100, ObjectNotFound = 101, InvalidQuery = 102 }
+        public enum ErrorCode { ObjectNotFound = 101 }
 
         public ParseException(ErrorCode code, string message) : base(message) { Code = code; }
 

@@ -1,4 +1,4 @@
-// Stand-ins for the phone's outside services, each keeping and printing what it is given:
+// Stand-ins for the phone's outside services, each printing what it is given:
 // Facebook app events, OneSignal tags, VoxelBusters local notifications, and DOTween (a tween
 // reaches its end value at once).
 using System.Collections.Generic;
@@ -21,13 +21,10 @@ namespace Facebook.Unity
 
     public static class FB
     {
-        public static readonly List<string> Events = new List<string>();
-
         public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
         {
             string line = logEvent + (valueToSum.HasValue ? " " + valueToSum.Value : string.Empty)
                 + (parameters == null ? string.Empty : " " + string.Join(" ", parameters.Select(p => p.Key + "=" + p.Value)));
-            Events.Add(line);
             Debug.Log("[FB] " + line);
         }
     }
@@ -35,11 +32,8 @@ namespace Facebook.Unity
 
 public static class OneSignal
 {
-    public static readonly Dictionary<string, string> Tags = new Dictionary<string, string>();
-
     public static void SendTags(Dictionary<string, string> tags)
     {
-        foreach (KeyValuePair<string, string> tag in tags) Tags[tag.Key] = tag.Value;
         Debug.Log("[OneSignal] tags " + string.Join(" ", tags.Select(t => t.Key + "=" + t.Value)));
     }
 }
@@ -57,13 +51,12 @@ namespace VoxelBusters.NativePlugins
 
     public class NotificationService
     {
-        public readonly List<CrossPlatformNotification> Scheduled = new List<CrossPlatformNotification>();
+        int count;
 
-        /// <summary>Keeps the notification and returns its id.</summary>
+        /// <summary>Prints the notification and returns its id.</summary>
         public string ScheduleLocalNotification(CrossPlatformNotification notification)
         {
-            Scheduled.Add(notification);
-            string id = "notification" + Scheduled.Count;
+            string id = "notification" + ++count;
             Debug.Log("[Notification] " + id + " at " + notification.FireDate.ToString("u") + ": " + notification.AlertBody);
             return id;
         }

@@ -1,4 +1,4 @@
-// Stand-in for Unity Analytics: keeps and prints each custom event it is given.
+// Stand-in for Unity Analytics: prints each custom event it is given.
 using System.Collections.Generic;
 
 namespace UnityEngine.Analytics
@@ -7,8 +7,6 @@ namespace UnityEngine.Analytics
 
     public static class Analytics
     {
-        public static readonly List<string> Events = new List<string>();
-
         public static AnalyticsResult CustomEvent(string customEventName)
         {
             return CustomEvent(customEventName, null);
@@ -19,7 +17,6 @@ namespace UnityEngine.Analytics
             string line = customEventName;
             if (eventData != null)
                 foreach (KeyValuePair<string, object> pair in eventData) line += " " + pair.Key + "=" + pair.Value;
-            Events.Add(line);
             Debug.Log("[Analytics] " + line);
             return AnalyticsResult.Ok;
         }

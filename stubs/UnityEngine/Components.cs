@@ -146,11 +146,8 @@ namespace UnityEngine
 
     public static class Handheld
     {
-        public static int vibrations;
-
         public static void Vibrate()
         {
-            vibrations++;
             Debug.Log("[Handheld] vibrate");
         }
     }

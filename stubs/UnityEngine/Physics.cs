@@ -211,16 +211,15 @@ namespace UnityEngine
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
         public bool useGravity { get; set; } = true;
-        public float mass { get; set; } = 1f;
 
         public void AddForce(Vector3 force, ForceMode mode)
         {
-            velocity = velocity + force * (mode == ForceMode.VelocityChange || mode == ForceMode.Acceleration ? 1f : 1f / mass) * (mode == ForceMode.Force || mode == ForceMode.Acceleration ? Time.deltaTime : 1f);
+            velocity = velocity + force * (mode == ForceMode.Force || mode == ForceMode.Acceleration ? Time.deltaTime : 1f);
         }
 
         public void AddTorque(Vector3 torque, ForceMode mode)
         {
-            angularVelocity = angularVelocity + torque * (mode == ForceMode.VelocityChange || mode == ForceMode.Acceleration ? 1f : 1f / mass) * (mode == ForceMode.Force || mode == ForceMode.Acceleration ? Time.deltaTime : 1f);
+            angularVelocity = angularVelocity + torque * (mode == ForceMode.Force || mode == ForceMode.Acceleration ? Time.deltaTime : 1f);
         }
     }
 }
