@@ -29,7 +29,16 @@ public sealed class GameRun : IDisposable
 
     public void Do(params string[] commands)
     {
-        foreach (string c in commands) Host.Execute(c);
+        foreach (string c in commands)
+        {
+            // The spawner may place one map object on top of another: for a tap, the others are set aside.
+            List<Collider> aside = !c.StartsWith("tap ") ? new List<Collider>() : EngineLoop.SceneObjects()
+                .Where(go => go.name != c.Substring(4) && (go.tag == "mob" || go.tag == "npc" || go.tag == "treasure" || go.tag == "town"))
+                .SelectMany(go => go.GetComponents<Collider>()).Where(x => x.enabled).ToList();
+            aside.ForEach(x => x.enabled = false);
+            Host.Execute(c);
+            aside.ForEach(x => x.enabled = true);
+        }
     }
 
     /// <summary>What `show` prints.</summary>

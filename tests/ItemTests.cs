@@ -101,7 +101,7 @@ public class ItemTests
             game.Do("press ExpMainMenu.OpenMainMenu", "press ExpMainMenu.UseButton");
             game.PickAndAct("Healing Potion");
             Assert.Equal(1, chm.GetItemCountByShortName("healing potion"));
-            Assert.True(game.Show().Any(l => l.EndsWith("/itemAction1")));
+            Assert.Contains(game.Show(), l => l.EndsWith("/itemAction1"));
 
             chm.pc.currentHP = 1;
             game.Do("press " + game.Show().First(l => l.EndsWith("/itemAction1")).Substring(9));
