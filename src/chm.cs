@@ -82,8 +82,8 @@ public class chm : MonoBehaviour {
 	/// then includes a position change.
 	/// </summary>
 	public void SaveChar () {
-		// checking of player position information
-		if (pc.charLastLat != Input.location.lastData.latitude || pc.charLastLon != Input.location.lastData.longitude) {
+		// checking of player position information; a stopped location service has no position
+		if (Input.location.status == LocationServiceStatus.Running && (pc.charLastLat != Input.location.lastData.latitude || pc.charLastLon != Input.location.lastData.longitude)) {
 			pc.charLastLat = Input.location.lastData.latitude;
 			pc.charLastLon = Input.location.lastData.longitude;
 		}
@@ -567,11 +567,12 @@ public class chm : MonoBehaviour {
 			if (deepDebug) {Debug.Log ("[CHM] SaveNewCharToParse Catch = " + err.Message);}
 			saveErrorMsg = saveErrorMsg + "::" + err.Message;
 		}
-		// On failure, creation is reported through CharacterCreation and the coroutine stops.
-		// isSaving stays true on this path.
+		// On failure, creation is reported through CharacterCreation, isSaving is cleared and the
+		// coroutine stops.
 		while (!newCharSaved) {
 			if (saveError) {
 				CharacterCreation.NewCharSaveError (saveError);
+				isSaving = false;
 				yield break;
 			} else {
 				yield return null;
@@ -669,6 +670,7 @@ public class chm : MonoBehaviour {
 		while (!(newCharInvSaved && newCharRecordSaved && newCharAvatarSaved && newCharDiceSaved)) {
 			if (saveError) {
 				CharacterCreation.NewCharSaveError (saveError);
+				isSaving = false;
 				yield break;
 			}
 			yield return null;
@@ -709,6 +711,11 @@ public class chm : MonoBehaviour {
 
 	// SAVE EXISTING CHARACTER
 	IEnumerator SaveCharToParse () {
+		// one save at a time: a save asked for while another runs waits for it to finish, so the
+		// two do not share the error state and isSaving
+		while (isSaving) {
+			yield return null;
+		}
 		// save the last time a save was attempted, success or fail
 		lastSaveAttemptTime = DateTime.UtcNow.ToString ();
 		// starting script, clear out error variables
@@ -780,8 +787,9 @@ public class chm : MonoBehaviour {
 							}
 						} else {
 							// This runs on the Parse task's continuation rather than in the
-							// coroutine. The wait loop reads the total on a later frame.
-							charInvRecordsSaved += 1;
+							// coroutine, side by side with the other rows' continuations, so the
+							// count goes up atomically. The wait loop reads the total on a later frame.
+							Interlocked.Increment (ref charInvRecordsSaved);
 						}
 					});
 				} catch (InvalidOperationException err) {
@@ -793,7 +801,7 @@ public class chm : MonoBehaviour {
 				invSaveCount++;
 				if (deepDebug) {Debug.Log ("[CHM] Inventory Item dirty - saved");}
 			} else {
-				charInvRecordsSaved += 1;
+				Interlocked.Increment (ref charInvRecordsSaved);
 				if (deepDebug) {Debug.Log ("[CHM] Inventory Item not dirty, save not issued");}
 			} // item isDirty (end)
 		} // foreach inventory item (end)
@@ -817,7 +825,7 @@ public class chm : MonoBehaviour {
 								}
 							}
 						} else {
-							charAbilRecordsSaved += 1;
+							Interlocked.Increment (ref charAbilRecordsSaved);
 							if (deepDebug) {Debug.Log ("[CHM] SAVED ability to backend: " + item.abilityShortName + ", " + charAbilRecordsSaved + " / " + charAbilRecords);}
 						}
 					});
@@ -830,7 +838,7 @@ public class chm : MonoBehaviour {
 				abilSaveCount++;
 				if (deepDebug) {Debug.Log ("[CHM] Ability Item dirty - save issued");}
 			} else {
-				charAbilRecordsSaved += 1;
+				Interlocked.Increment (ref charAbilRecordsSaved);
 				if (deepDebug) {Debug.Log ("[CHM] Ability Item not dirty, save not issued - " + charAbilRecordsSaved + " / " + charAbilRecords);}
 			} // item isDirty (end)
 		} // foreach ability item (end)
@@ -854,7 +862,7 @@ public class chm : MonoBehaviour {
 								}
 							}
 						} else {
-							charAwardRecordsSaved += 1;
+							Interlocked.Increment (ref charAwardRecordsSaved);
 							if (deepDebug) {Debug.Log ("[CHM] SAVED award to backend: " + item.awardShortName + ", " + charAwardRecordsSaved + " / " + charAwardRecords);}
 						}
 					});
@@ -867,7 +875,7 @@ public class chm : MonoBehaviour {
 				awardSaveCount++;
 				if (deepDebug) {Debug.Log ("[CHM] Award Item dirty - save issued");}
 			} else {
-				charAwardRecordsSaved += 1;
+				Interlocked.Increment (ref charAwardRecordsSaved);
 				if (deepDebug) {Debug.Log ("[CHM] Award Item not dirty, save not issued - " + charAwardRecordsSaved + " / " + charAwardRecords);}
 			} // item isDirty (end)
 		} // foreach award item (end)

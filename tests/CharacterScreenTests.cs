@@ -68,6 +68,7 @@ public class CharacterScreenTests
             Assert.Equal(new[] { "magic missile", "fire bolt" }, chm.pc.spellsKnown);
             Assert.Equal(1, GameBoss.instance.SpellsKnown());
             Assert.Equal(1, GameBoss.instance.CantripsKnown());
+            game.Do("wait 0.1");
             Assert.Equal(2, game.Rows("Character").Single()["spellsKnown"].Count());
         }
     }

@@ -202,15 +202,16 @@ public class ExploreTests
             CharAbility rage = new CharAbility { abilityShortName = "battle rage 1", abilityCountCurrent = 1, abilityCountMax = 1, characterId = chm.pc };
             chm.ability.Add(rage);
             int scheduled = game.Host.Lines.Count(l => l.StartsWith("[Notification] "));
-            Assert.True(chm.StartCharacterRage());
-            chm.StopCharacterRage();
-
-            GameBoss.instance.CheckForRecovery();
+            // on the engine's thread, as the game calls them, so the saves they ask for queue there
+            bool started = false;
+            EngineLoop.RunOnMain(() => { started = chm.StartCharacterRage(); chm.StopCharacterRage(); GameBoss.instance.CheckForRecovery(); });
+            Assert.True(started);
             Assert.Equal(2, chm.pc.currentSpellPoints);
-            Assert.False(chm.StartCharacterRage());
+            EngineLoop.RunOnMain(() => started = chm.StartCharacterRage());
+            Assert.False(started);
 
             rage.abilityLastUsed = DateTime.UtcNow.AddMinutes(-GameBoss.rageRecoveryTime - 1).ToString();
-            GameBoss.instance.CheckForRecovery();
+            EngineLoop.RunOnMain(() => GameBoss.instance.CheckForRecovery());
             Assert.Equal(string.Empty, rage.abilityLastUsed);
             game.Do("wait 0.2");
             Assert.Equal(2, (int)game.Rows("Character").Single()["currentSpellPoints"]);

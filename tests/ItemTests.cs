@@ -64,6 +64,7 @@ public class ItemTests
 
             game.Do("press ExpMainMenu.CloseButton2", "press ExpMainMenu.CharInfoButton");
             Assert.Equal("17", game.Text("charInfoAC"));
+            game.Do("wait 0.1");
             JObject saved = game.Rows("Character").Single();
             Assert.Equal("studded leather", (string)saved["bodyItem"]);
             Assert.Equal("shield", (string)saved["offHandItem"]);
