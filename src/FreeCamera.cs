@@ -35,9 +35,9 @@ public class FreeCamera : MonoBehaviour {
                 if (tempSenseX > 0) {
                     inputDirectionX = 1;
                 }
-            } else if (touch.phase == TouchPhase.Ended) {
-                // Direction holds between frames until a touch ends, so the camera keeps turning
-                // while a finger rests still.
+            } else if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) {
+                // Direction holds between frames until a touch ends or is canceled, so the camera
+                // keeps turning while a finger rests still.
                 inputDirectionX = 0;
             }
         }

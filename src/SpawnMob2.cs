@@ -24,7 +24,6 @@ public class SpawnMob2 : MonoBehaviour
     static bool mapUpdate;
 
     bool deepDebug = false; // use to turn ON/OFF detailed debug messages
-    GeoMob mobToUpdate;
 
     static public float yPos = 0.5f; // used to spawn mobs up off ground so it doesn't clip. seemed to work best when higher, but then falls out of sky if put on a moving platform
     private static bool mobSpawned;
@@ -36,7 +35,6 @@ public class SpawnMob2 : MonoBehaviour
     private static int nearbyTreasureCount;
     private static int nearbyTownCount;
     private static bool isRMSRunning;
-    private static bool geoMobUpdateError;
     private static string geoMobUpdateErrorMessage;
     private static int mobsRandomlySpawned;
     private static int npcsRandomlySpawned;
@@ -869,8 +867,8 @@ public class SpawnMob2 : MonoBehaviour
 
     /// <summary>
     /// Stamps the record as active with a Parse geo point in "location", then places the object
-    /// only once SaveAsync completes, so ObjectId is set when used as the name. mobSpawned is set
-    /// even when the save faults, which keeps RandomSpawn from waiting forever.
+    /// only once SaveAsync completes, so ObjectId is set when used as the name. A faulted save
+    /// places nothing; mobSpawned is set even then, which keeps RandomSpawn from waiting forever.
     /// </summary>
     IEnumerator AddGeoMob(GeoMob _newMob, Vector3 position)
     {
@@ -882,7 +880,7 @@ public class SpawnMob2 : MonoBehaviour
 
         while (!saveGeoMob.IsCompleted) { yield return null; }
 
-        SpawnGameObject(position, _newMob);
+        if (!saveGeoMob.IsFaulted) { SpawnGameObject(position, _newMob); }
         mobSpawned = true;
     }
 
@@ -899,7 +897,7 @@ public class SpawnMob2 : MonoBehaviour
         while (!saveGeoTown.IsCompleted) { yield return null; }
 
         string objectID = _newTown.ObjectId;
-        SpawnGameObjectTown(_position, objectID, _newTown);
+        if (!saveGeoTown.IsFaulted) { SpawnGameObjectTown(_position, objectID, _newTown); }
         townSpawned = true;
     }
 
@@ -912,11 +910,13 @@ public class SpawnMob2 : MonoBehaviour
     /// Fetches the record by id, then changes its status only if it differs and is not "perm". The
     /// callback runs off the main thread and only sets fields. The coroutine polls updateRunning
     /// and does the save on the main thread. Any fault skips the save and leaves the message for
-    /// GetGeoMobUpdateErrorMessage.
+    /// GetGeoMobUpdateErrorMessage. The record and the error flag are this update's own, so
+    /// updates running side by side do not share them.
     /// </summary>
     IEnumerator GeoMobStatusUpdate(string objectID, string status)
     {
-        geoMobUpdateError = false;
+        bool geoMobUpdateError = false;
+        GeoMob mobToUpdate = null;
         bool updateRunning = true;
         var geoMobQuery = new ParseQuery<GeoMob>();
         try
@@ -926,18 +926,18 @@ public class SpawnMob2 : MonoBehaviour
             if (t.IsFaulted)
             {
                 geoMobUpdateError = true;
+                updateRunning = false;
                 using (IEnumerator<System.Exception> enumerator = t.Exception.InnerExceptions.GetEnumerator())
                 {
                     if (enumerator.MoveNext())
                     {
                         // Assumes the first inner exception is a ParseException. Any other type
-                        // throws inside the continuation.
+                        // throws inside the continuation, after both flags are set.
                         ParseException error = (ParseException)enumerator.Current;
                             if (deepDebug) { Debug.Log("[SM2] GeoMobStatusUpdate isFaulted = " + error.Code + " " + error.Message); }
                             geoMobUpdateErrorMessage = "Fault: " + error.Code.ToString() + " - " + error.Message;                     
                     }
                 }
-                updateRunning = false;
             }
             else
             {
@@ -968,8 +968,6 @@ public class SpawnMob2 : MonoBehaviour
                 }
             }
         }
-        // Cleared so a later update cannot reuse this record.
-        mobToUpdate = null;
     }
 
     public bool CheckSpawnReady()
@@ -1019,6 +1017,7 @@ public class SpawnMob2 : MonoBehaviour
             {
                 Debug.LogError("<color=red>[DM] Could not read " + fullPath + "</color>");
             }
+            www.Dispose();
         }
         else if (File.Exists(fullPath))
         {

@@ -151,6 +151,12 @@ public class ExploreTests
             Assert.Equal("inactive", (string)Geo(game, "treasure").Single()["itemStatus"]);
             Assert.Equal(1, (int)game.Rows("CharRecord").Single()["totalTreasureFound"]);
             Assert.Contains("NotifyManager/bigNotifyCanvas/notifyBigMessage(Clone)/notifyTitle: Treasure!", game.Show());
+
+            // two removals in one frame each change their own row
+            List<string> mobs = Geo(game, "mob").Select(r => (string)r["objectId"]).Take(2).ToList();
+            EngineLoop.RunOnMain(() => { ExploreManager.RemoveMob(mobs[0]); ExploreManager.RemoveMob(mobs[1]); });
+            game.Do("wait 0.1");
+            Assert.All(Geo(game, "mob").Where(r => mobs.Contains((string)r["objectId"])), r => Assert.Equal("inactive", (string)r["itemStatus"]));
         }
     }
 
@@ -328,6 +334,11 @@ public class ExploreTests
             Input.touches = new[] { new Touch { phase = TouchPhase.Moved, deltaPosition = new Vector2(-20, 0) } };
             game.Do("wait 0.2");
             Assert.NotEqual(before.x, Camera.main.transform.position.x, 1);
+            Input.touches = new[] { new Touch { phase = TouchPhase.Canceled } };
+            game.Do("wait 0.1");
+            Vector3 stopped = Camera.main.transform.position;
+            game.Do("wait 0.2");
+            Assert.Equal(stopped.x, Camera.main.transform.position.x, 3);
         }
     }
 }

@@ -94,7 +94,7 @@ namespace UnityEngine
         public static string ToJson(object obj) { return JsonConvert.SerializeObject(obj); }
     }
 
-    public class WWW
+    public class WWW : IDisposable
     {
         public WWW(string url)
         {
@@ -106,6 +106,9 @@ namespace UnityEngine
         public bool isDone { get { return true; } }
         public string error { get; private set; }
         public string text { get; private set; } = string.Empty;
+
+        /// <summary>A file read holds nothing to release.</summary>
+        public void Dispose() { }
     }
 
     public class CanvasGroup : Behaviour
