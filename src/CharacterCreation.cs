@@ -54,8 +54,8 @@ public class CharacterCreation : MonoBehaviour {
     private int statChaMod;
 
     /// <summary>
-    /// Static so the save callbacks can set them without an instance; they are never reset here, so
-    /// a flag from an earlier creation in the same session carries over.
+    /// Static so the save callbacks can set them without an instance; CharFinal clears both as each
+    /// save starts, so a flag from an earlier creation in the same session does not carry over.
     /// </summary>
     private static bool newCharSavedToParse;
     private static bool newCharSaveError;
@@ -208,6 +208,8 @@ public class CharacterCreation : MonoBehaviour {
 
         // The save runs asynchronously and reports back through NewCharSaved or NewCharSaveError,
         // which WaitUntilNewCharSaved polls.
+        newCharSavedToParse = false;
+        newCharSaveError = false;
         chm.instance.SaveNewChar(newChar, charInventory);
     }
 
@@ -240,6 +242,7 @@ public class CharacterCreation : MonoBehaviour {
             } else {
                 Debug.LogError("<color=red>[DM] Could not read " + filePath + "</color>");
             }
+            www.Dispose();
         } else if(File.Exists(filePath) == true) {
             dataAsJson = File.ReadAllText(filePath);
         } else {

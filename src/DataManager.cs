@@ -766,12 +766,14 @@ public class DataManager : MonoBehaviour
         int x = GetAwardIndex(shortName);
         if (x != -1) {
             // When useRankName is set, the rank is looked up by rankNum. GetAwardRankIndex returns
-            // -1 for an unknown rank, and indexing with that throws.
+            // -1 for an unknown rank, which gives an empty title.
             if (!awardData.items [x].useRankName) {
                 returnData = awardData.items [x].awardName;
             } else {
                 int y = GetAwardRankIndex(shortName, rank);
-                returnData = awardData.items [x].awardRanks [y].rankName;
+                if (y != -1) {
+                    returnData = awardData.items [x].awardRanks [y].rankName;
+                }
             }
         }
         return returnData;
@@ -1071,6 +1073,7 @@ public class DataManager : MonoBehaviour
                 Debug.LogError("<color=red>[DM] Could not read " + dataType + " file!</color>");
                 readError = true;
             }
+            www.Dispose();
         }
         // File load for Mac, Win, or Linux
         else if (File.Exists(fileName))

@@ -183,9 +183,9 @@ public class ExploreManager : MonoBehaviour {
                     // check if on an older build and available version is different major/minor/build version
                     if (_charVersion.Major >= _prodVersion.Major)
                     {
-                        if (_charVersion.Minor >= _prodVersion.Minor)
+                        if (_charVersion.Major > _prodVersion.Major || _charVersion.Minor >= _prodVersion.Minor)
                         {
-                            if (_charVersion.Build >= _prodVersion.Build)
+                            if (_charVersion.Major > _prodVersion.Major || _charVersion.Minor > _prodVersion.Minor || _charVersion.Build >= _prodVersion.Build)
                             {
                                 if (deepDebug) { Debug.Log("[EM] Install version (" + _charVersion.ToString() + ") is at or higher than prod version (" + _prodVersion.ToString() + ")"); }
                             }
@@ -236,9 +236,9 @@ public class ExploreManager : MonoBehaviour {
                     motdChecked = true;
                 }
             }
-            // Cleared after one pass, so this block runs only on the first frame after
-            // InitialLoadingTime sets the flag.
-            initialLoadPanel = false;
+            // Cleared once the version notice and the motd are both checked, so this block runs
+            // again on later frames until NotifyManager is awake.
+            initialLoadPanel = !latestVersionCheck || !motdChecked;
         }
 
         // check if combat timer needs to be shown

@@ -54,9 +54,10 @@ public class LocalizationManager : MonoBehaviour
 
     public void LoadLocalizedText(string fileName)
     {
-        // A new load starts from an empty dictionary, so lookups made while the file is still
-        // being read fall back to defaultText.
+        // A new load starts from an empty dictionary and clears isFinished, so callers wait on
+        // GetIsFinished while the file is still being read.
         localizedText = new Dictionary<string, string>();
+        isFinished = false;
 
         fileToRead = Path.Combine(Application.streamingAssetsPath, fileName);
 
@@ -145,6 +146,7 @@ public class LocalizationManager : MonoBehaviour
                 Debug.LogError("<color=red>[LM] Could not read language file!</color>");
                 readError = true;
             }
+            www.Dispose();
         }
         else if (File.Exists(fileToRead))
         {

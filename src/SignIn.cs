@@ -83,6 +83,8 @@ public class SignIn : MonoBehaviour
                 // Only the first inner exception is recorded, because the loop breaks after it.
                 if (t.IsFaulted || t.IsCanceled)
                 {
+                    // A cancelled login has no exception to look at.
+                    if (t.IsCanceled) { loginError = true; return; }
                     // The login failed. Check the error to see why.
                     foreach (var e in t.Exception.InnerExceptions)
                     {

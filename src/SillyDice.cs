@@ -87,8 +87,8 @@ public class SillyDice : MonoBehaviour {
         currentSpeed = GetComponent<Rigidbody>().velocity.magnitude;
         currentAngularSpeed = GetComponent<Rigidbody>().angularVelocity.magnitude;
         currentY = transform.position.y;
-        // Click to roll
-        if (Input.GetMouseButtonDown(0) && rollStart == false) {
+        // Click to roll; a roll under way (its value not yet recorded) is not started again
+        if (Input.GetMouseButtonDown(0) && rollStart == false && valueRecorded == true) {
             RollTheDie();
         }
         if(rollComplete == true && valueRecorded == false) {
@@ -190,8 +190,8 @@ public class SillyDice : MonoBehaviour {
         valueRecorded = false;
         value = -1;
         readTryCount = 0;
-        // The die is dropped from above the table, not from its starting position.
-        transform.position = new Vector3(0, -73, -35);
+        // The die is dropped from above the table, over its own starting position.
+        transform.position = new Vector3(startingPosition.x, -73, startingPosition.z);
         GetComponent<Rigidbody>().useGravity = true;
         Vector3 forceSphere = Random.onUnitSphere;
         // Forward push along z is forced positive, between 0.1 and 1, so the die always travels
