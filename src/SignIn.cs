@@ -88,10 +88,11 @@ public class SignIn : MonoBehaviour
                     // The login failed. Check the error to see why.
                     foreach (var e in t.Exception.InnerExceptions)
                     {
-                        ParseException parseError = (ParseException)e;
-                        if (deepDebug) Debug.Log("[Sign In] isFaulted = " + parseError.Code + " " + parseError.Message);
+                        // Any type of exception ends the wait; only a ParseException has a code.
+                        ParseException parseError = e as ParseException;
+                        if (deepDebug && parseError != null) Debug.Log("[Sign In] isFaulted = " + parseError.Code + " " + parseError.Message);
 
-                        errorMessage = parseError.Message;
+                        errorMessage = e.Message;
                         loginError = true;
                         break;
                     }
