@@ -13,8 +13,8 @@ public class ActiveSpellItem : MonoBehaviour {
         // Sprites are cached by short name, so the first icon path loaded for a short name is
         // reused even if a later item gives a different path.
         if (!GameBoss.spriteObjects.ContainsKey(_spell.itemShortName)) {
-            Sprite mask = Resources.Load <Sprite> (_spell.itemIcon); 
-            GameBoss.spriteObjects.Add(_spell.itemShortName, mask);
+            Sprite sprite = Resources.Load <Sprite> (_spell.itemIcon); 
+            GameBoss.spriteObjects.Add(_spell.itemShortName, sprite);
         }
         spellImage.sprite = GameBoss.spriteObjects[_spell.itemShortName];
     

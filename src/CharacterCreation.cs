@@ -229,7 +229,7 @@ public class CharacterCreation : MonoBehaviour {
 
     private string[] ReadFile(string _fileName) {
         string filePath = Path.Combine(Application.streamingAssetsPath, _fileName);
-        string dataAsJson = string.Empty;
+        string fileText = string.Empty;
 
         // Streaming assets on some platforms are reached through a URL and must go through WWW;
         // the empty loop blocks the frame until the download is done.
@@ -238,21 +238,20 @@ public class CharacterCreation : MonoBehaviour {
             while(!www.isDone) {
             }
             if(string.IsNullOrEmpty(www.error) == true) {
-                dataAsJson = (string)www.text;
+                fileText = www.text;
             } else {
                 Debug.LogError("<color=red>[DM] Could not read " + filePath + "</color>");
             }
             www.Dispose();
         } else if(File.Exists(filePath) == true) {
-            dataAsJson = File.ReadAllText(filePath);
+            fileText = File.ReadAllText(filePath);
         } else {
             Debug.LogError("<color=red>[DM] Cannot find " + filePath + "</color>");
         }
 
         // On a read failure the text stays empty and the result is a one-element array holding an
         // empty string.
-        string[] lines = dataAsJson.Split('\n');
-        return lines;
+        return fileText.Split('\n');
     }
     #endregion
 
@@ -260,12 +259,12 @@ public class CharacterCreation : MonoBehaviour {
     public void SuggestName() {
         // The file name is built from the selected gender toggle's object name and the race, e.g.
         // "male" + "elf" + "names.txt".
-        string testfile = genderSelection.ActiveToggles().FirstOrDefault().gameObject.name.ToLower() + newChar.charRace.ToLower() + "names.txt";
-        string[] sourceNames = ReadFile(testfile);
+        string namesFile = genderSelection.ActiveToggles().FirstOrDefault().gameObject.name.ToLower() + newChar.charRace.ToLower() + "names.txt";
+        string[] sourceNames = ReadFile(namesFile);
 
-        ProceduralNameGenerator lns = new ProceduralNameGenerator(sourceNames, 2);
+        ProceduralNameGenerator nameGenerator = new ProceduralNameGenerator(sourceNames, 2);
         // Generated names are between 4 and 16 characters long.
-        characterName.text = lns.GenerateRandomWord(4, 16);
+        characterName.text = nameGenerator.GenerateRandomWord(4, 16);
     }
 
     private void StatSetup() {

@@ -842,7 +842,7 @@ public class ExploreManager : MonoBehaviour {
 			// thresholds of 300 and 900 and 600 XP, the bar reads (600-300)/(900-300).
 			var _previousXP = GameBoss.instance.XPforLevel (chm.pc.charLevel);
 			var _nextXP = GameBoss.instance.XPforLevel (chm.pc.charLevel + 1);
-			playerXPtoLevel.value = (float)GameCalc.IntDivPct(chm.pc.charXP - _previousXP, _nextXP - _previousXP);
+			playerXPtoLevel.value = GameCalc.IntDivPct(chm.pc.charXP - _previousXP, _nextXP - _previousXP);
 		}
 	}
 	

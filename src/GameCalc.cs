@@ -81,9 +81,7 @@ public static class GameCalc
 
     public static int AbilityRoll(int bonus)
     {
-        int result = 0;
-        result = DiceRoll(1, 20, bonus);
-        return result;
+        return DiceRoll(1, 20, bonus);
     }
 
     /// <summary>
@@ -145,7 +143,7 @@ public static class GameCalc
             return 0;
         }
 
-        float fDiv = ((float)div1 / (float)div2) * 100;
+        float fDiv = ((float)div1 / div2) * 100;
         int ret = (int)fDiv;
         if (ret > 100) ret = 100;
 

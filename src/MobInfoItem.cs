@@ -16,12 +16,12 @@ public class MobInfoItem : MonoBehaviour {
         // icon and name
         mobName.text = _mob.mobName;
         if (!GameBoss.spriteObjects.ContainsKey(_mob.mobShortName)) {
-            Sprite mask = Resources.Load <Sprite> (_mob.mobIcon); 
-            GameBoss.spriteObjects.Add(_mob.mobShortName, mask);
+            Sprite sprite = Resources.Load <Sprite> (_mob.mobIcon); 
+            GameBoss.spriteObjects.Add(_mob.mobShortName, sprite);
         }
         mobImage.sprite = GameBoss.spriteObjects[_mob.mobShortName];
-        // Health bar expects IntDivPct to return a 0 to 1 fraction matching the slider range.
-        mobHealth.value = (float) GameCalc.IntDivPct(_mob.currentHP, _mob.maxHP);
+        // The health bar runs from 0 to 100, the percentage that IntDivPct gives.
+        mobHealth.value = GameCalc.IntDivPct(_mob.currentHP, _mob.maxHP);
 
         // combatmob identifier
         combatMobIndex = _index;
@@ -33,7 +33,7 @@ public class MobInfoItem : MonoBehaviour {
 
     public void UpdateHealthBar() {
 
-        mobHealth.value = (float) GameCalc.IntDivPct(thisMob.currentHP, thisMob.maxHP);
+        mobHealth.value = GameCalc.IntDivPct(thisMob.currentHP, thisMob.maxHP);
         // The status image is only switched on here; SetStatusImage is needed to clear it.
         if (thisMob.currentHP < 1) {
             mobStatusImage.SetActive(true);

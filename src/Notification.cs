@@ -49,8 +49,8 @@ public class Notification : MonoBehaviour {
         notifyTitle.text = title;
         notifyMessage.text = message;
         if (!GameBoss.spriteObjects.ContainsKey(icon)) {
-            Sprite mask = Resources.Load <Sprite> (icon); 
-            GameBoss.spriteObjects.Add(icon, mask);
+            Sprite sprite = Resources.Load <Sprite> (icon); 
+            GameBoss.spriteObjects.Add(icon, sprite);
         }
         notifyIcon.sprite = GameBoss.spriteObjects[icon];
 
@@ -73,8 +73,8 @@ public class Notification : MonoBehaviour {
         notifyTitle.text = title;
         notifyMessage.text = message;
         if (!GameBoss.spriteObjects.ContainsKey(icon)) {
-            Sprite mask = Resources.Load <Sprite> (icon); 
-            GameBoss.spriteObjects.Add(icon, mask);
+            Sprite sprite = Resources.Load <Sprite> (icon); 
+            GameBoss.spriteObjects.Add(icon, sprite);
         }
         notifyIcon.sprite = GameBoss.spriteObjects[icon];
 
@@ -102,8 +102,8 @@ public class Notification : MonoBehaviour {
         notifyTitle.text = title;
         notifyMessage.text = message;
         if (!GameBoss.spriteObjects.ContainsKey(icon)) {
-            Sprite mask = Resources.Load <Sprite> (icon); 
-            GameBoss.spriteObjects.Add(icon, mask);
+            Sprite sprite = Resources.Load <Sprite> (icon); 
+            GameBoss.spriteObjects.Add(icon, sprite);
         }
         notifyIcon.sprite = GameBoss.spriteObjects[icon];
 

@@ -110,8 +110,8 @@ public class SpawnMob2 : MonoBehaviour
 
         // Converts feet to metres (0.3048) and then to world units with the map scale. Example:
         // 500 ft at scale 1 is 152.4 units.
-        float spawnRadius = GameBoss.randomSpawnRadiusFt * 0.3048f * GameBoss.mapScale;
-        float townRadius = GameBoss.townSpawnCheckRadius * 0.3048f * GameBoss.mapScale;
+        float spawnRadius = GameBoss.randomSpawnRadiusFt * GameCalc.feetToMeters * GameBoss.mapScale;
+        float townRadius = GameBoss.townSpawnCheckRadius * GameCalc.feetToMeters * GameBoss.mapScale;
         // World positions are relative to mapRef. If the map re-centres between this call and
         // spawning, the points shift.
         Vector3 originPoint = Conversions.GeoToWorldPosition(curLat, curLon, mapRef, worldRelScale).ToVector3xz();
@@ -385,7 +385,7 @@ public class SpawnMob2 : MonoBehaviour
 
         // check for new player flag, add additional monster spawns if new player
         bool newPlayer = false;
-        float newbiespawnRadius = GameBoss.interactionRadiusFt * 0.3048f * GameBoss.mapScale;
+        float newbiespawnRadius = GameBoss.interactionRadiusFt * GameCalc.feetToMeters * GameBoss.mapScale;
         int newbienearbyMobCount = 0;
         Collider[] nearbyNewbieMobs;
 
@@ -523,8 +523,8 @@ public class SpawnMob2 : MonoBehaviour
             if (deepDebug) { Debug.Log("[SM2] RandomSpawn - MOB Starting"); }
             int mobsSpawnedThisRun = 0;
 
-            float mobSpacingFt = GameBoss.mobSpacingFt * 0.3048f * GameBoss.mapScale;
-            if (deepDebug) { Debug.Log("[RMS] mobSpacingFt = " + mobSpacingFt); }
+            float mobSpacing = GameBoss.mobSpacingFt * GameCalc.feetToMeters * GameBoss.mapScale;
+            if (deepDebug) { Debug.Log("[RMS] mobSpacing = " + mobSpacing); }
 
             List<string> mobList = new List<string>();
             if(GameBoss.instance.GetTimeOfDay() == "day")
@@ -590,7 +590,7 @@ public class SpawnMob2 : MonoBehaviour
                     // The spacing radius goes through the same feet-to-metres and map-scale
                     // conversion as the spawn radius. Example: 50 ft * 0.3048 * scale 2 = 30.48
                     // world units.
-                    nearbyObjectsToSpawn = Physics.OverlapSphere(mobWorldPosition, mobSpacingFt);
+                    nearbyObjectsToSpawn = Physics.OverlapSphere(mobWorldPosition, mobSpacing);
                     for (int j = 0; j < nearbyObjectsToSpawn.Length; j++)
                     {
                         if (nearbyObjectsToSpawn[j].gameObject.tag == "mob" || nearbyObjectsToSpawn[j].gameObject.tag == "npc" || nearbyObjectsToSpawn[j].gameObject.tag == "town")
@@ -649,9 +649,9 @@ public class SpawnMob2 : MonoBehaviour
         {
             if (deepDebug) { Debug.Log("[SM2] RandomSpawn - NPC Starting"); }
             int npcsSpawnedThisRun = 0;
-            float npcSpacingFt = GameBoss.npcSpacingFt * 0.3048f * GameBoss.mapScale;
-            float mobSpacingFt = GameBoss.mobSpacingFt * 0.3048f * GameBoss.mapScale;
-            if (deepDebug) { Debug.Log("[RMS] npcSpacingFt = " + npcSpacingFt); }
+            float npcSpacing = GameBoss.npcSpacingFt * GameCalc.feetToMeters * GameBoss.mapScale;
+            float mobSpacing = GameBoss.mobSpacingFt * GameCalc.feetToMeters * GameBoss.mapScale;
+            if (deepDebug) { Debug.Log("[RMS] npcSpacing = " + npcSpacing); }
 
             for (int i = 0; i < npcsToSpawn; i++)
             {
@@ -680,7 +680,7 @@ public class SpawnMob2 : MonoBehaviour
                     // NPC spacing runs in two stages. Mobs are checked within the mob spacing
                     // radius. NPCs are checked within the wider or narrower NPC radius, but only
                     // when no mob is already too close. Towns are not checked here.
-                    nearbyObjectsToSpawn = Physics.OverlapSphere(mobWorldPosition, mobSpacingFt);
+                    nearbyObjectsToSpawn = Physics.OverlapSphere(mobWorldPosition, mobSpacing);
                     for (int j = 0; j < nearbyObjectsToSpawn.Length; j++)
                     {
                         if (nearbyObjectsToSpawn[j].gameObject.tag == "mob")
@@ -694,7 +694,7 @@ public class SpawnMob2 : MonoBehaviour
                     {
                         if (deepDebug) { Debug.Log("[RMS] npcSpacingOK - no nearby mobs, checking for nearby NPC"); }
                         nearbyObjectsToSpawn.Initialize();
-                        nearbyObjectsToSpawn = Physics.OverlapSphere(mobWorldPosition, npcSpacingFt);
+                        nearbyObjectsToSpawn = Physics.OverlapSphere(mobWorldPosition, npcSpacing);
                         for (int j = 0; j < nearbyObjectsToSpawn.Length; j++)
                         {
                             if (nearbyObjectsToSpawn[j].gameObject.tag == "npc")
@@ -1003,7 +1003,7 @@ public class SpawnMob2 : MonoBehaviour
     private string[] ReadFile(string _fileName)
     {
         string fullPath = Path.Combine(Application.streamingAssetsPath, _fileName);
-        string dataAsJson = string.Empty;
+        string fileText = string.Empty;
         if (fullPath.Contains("://"))
         {
             WWW www = new WWW(fullPath);
@@ -1011,7 +1011,7 @@ public class SpawnMob2 : MonoBehaviour
             do { } while (www.isDone != true);
             if (www.error == null || www.error == string.Empty)
             {
-                dataAsJson = www.text;
+                fileText = www.text;
             }
             else
             {
@@ -1021,15 +1021,14 @@ public class SpawnMob2 : MonoBehaviour
         }
         else if (File.Exists(fullPath))
         {
-            dataAsJson = File.ReadAllText(fullPath);
+            fileText = File.ReadAllText(fullPath);
         }
         else
         {
             Debug.LogError("<color=red>[DM] Cannot find " + fullPath + "</color>");
         }
 
-        string[] auctionJsonAsArray = dataAsJson.Split('\n');
-        return auctionJsonAsArray;
+        return fileText.Split('\n');
     }
 
 }

@@ -435,7 +435,7 @@ public class chm : MonoBehaviour {
 				wasChange = true;
 			} else {
 				// get index value of item to remove
-				int listIndex = (int)pc.Immunities.IndexOf (valueName);
+				int listIndex = pc.Immunities.IndexOf (valueName);
 				// -1 means it wasn't found
 				if (listIndex >= 0) {
 					pc.Immunities.RemoveAt (listIndex);
@@ -470,7 +470,7 @@ public class chm : MonoBehaviour {
 				wasChange = true;
 			} else {
 				// get index value of item to remove
-				int listIndex = (int)pc.Vulnerabilities.IndexOf (valueName);
+				int listIndex = pc.Vulnerabilities.IndexOf (valueName);
 				// -1 means it wasn't found
 				if (listIndex >= 0) {
 					pc.Vulnerabilities.RemoveAt (listIndex);
