@@ -92,7 +92,7 @@ public class CombatManager : MonoBehaviour
         ClearChildren(mobInfoContent);
         ClearChildren(activeSpellContent);
 
-        GameObject go = Instantiate(mobInfoPrefab, mobInfoContent.transform) as GameObject;
+        GameObject go = Instantiate(mobInfoPrefab, mobInfoContent.transform);
         go.GetComponent<MobInfoItem>().SetupPrefab(mob, 0);
         attackDie.SetDiceIndex(0);
 
@@ -260,7 +260,7 @@ public class CombatManager : MonoBehaviour
         CharSpellAllClose();
         foreach (string shortName in chm.pc.spellsKnown)
         {
-            GameObject go = Instantiate(listItemPrefab, spellContent.transform) as GameObject;
+            GameObject go = Instantiate(listItemPrefab, spellContent.transform);
             go.GetComponent<ListItem>().Setup("combatSpell", shortName, null);
         }
         spellScreen.SetActive(true);
@@ -276,7 +276,7 @@ public class CombatManager : MonoBehaviour
         chm.pc.currentSpellPoints -= spell.spellPoints;
 
         ClearChildren(activeSpellContent);
-        GameObject go = Instantiate(activeSpellPrefab, activeSpellContent.transform) as GameObject;
+        GameObject go = Instantiate(activeSpellPrefab, activeSpellContent.transform);
         go.GetComponent<ActiveSpellItem>().SetupPrefab(spell);
 
         int amount = GameCalc.DiceRoll(spell.spellDiceCount, spell.spellDiceSize, 0);
@@ -307,7 +307,7 @@ public class CombatManager : MonoBehaviour
         ClearChildren(useContent);
         for (int i = 0; i < DataManager.shopData.items.Count; i++)
         {
-            GameObject go = Instantiate(listItemPrefab, useContent.transform) as GameObject;
+            GameObject go = Instantiate(listItemPrefab, useContent.transform);
             go.GetComponent<ListItem>().Setup("combatUse", DataManager.shopData.items[i].itemShortName, null);
         }
         useScreen.SetActive(true);
@@ -341,7 +341,7 @@ public class CombatManager : MonoBehaviour
     public void BuildItemScreen(string listName, string shortName)
     {
         ClearChildren(itemScreen);
-        GameObject go = Instantiate(itemScreenPrefab, itemScreen.transform) as GameObject;
+        GameObject go = Instantiate(itemScreenPrefab, itemScreen.transform);
         go.GetComponent<ItemScreenItem>().Setup(listName, shortName, null);
     }
 

@@ -401,11 +401,11 @@ public class ExpMainMenu : MonoBehaviour {
 
         // build body
         if (chm.pc.bodyItem == string.Empty || chm.pc.bodyItem == null) {
-            GameObject go = Instantiate(listItemNoDescFramePrefab, equipBodyContent.transform) as GameObject;
+            GameObject go = Instantiate(listItemNoDescFramePrefab, equipBodyContent.transform);
             ListItem script = go.GetComponent<ListItem>();
             script.SetupEquip("equip", "empty slot", "body");
         } else {
-            GameObject go = Instantiate(listItemNoDescFramePrefab, equipBodyContent.transform) as GameObject;
+            GameObject go = Instantiate(listItemNoDescFramePrefab, equipBodyContent.transform);
             ListItem script = go.GetComponent<ListItem>();
             script.SetupEquip("equip", chm.pc.bodyItem, "body");
         }
@@ -416,17 +416,17 @@ public class ExpMainMenu : MonoBehaviour {
             // A two-handed weapon leaves one hand field empty, so when TotalWeaponHands is 2 the
             // empty hand is shown as "slot full" rather than free.
             if (GameBoss.instance.TotalWeaponHands() == 2) { // two-handed weapon is equipped
-                GameObject go = Instantiate(listItemNoDescFramePrefab, equipPrimaryHandContent.transform) as GameObject;
+                GameObject go = Instantiate(listItemNoDescFramePrefab, equipPrimaryHandContent.transform);
                 ListItem script = go.GetComponent<ListItem>();
                 script.SetupEquip("equip", "slot full", "primaryHand");
             } else {
-                GameObject go = Instantiate(listItemNoDescFramePrefab, equipPrimaryHandContent.transform) as GameObject;
+                GameObject go = Instantiate(listItemNoDescFramePrefab, equipPrimaryHandContent.transform);
                 ListItem script = go.GetComponent<ListItem>();
                 script.SetupEquip("equip", "empty slot", "primaryHand");
             }
 
         } else {
-            GameObject go = Instantiate(listItemNoDescFramePrefab, equipPrimaryHandContent.transform) as GameObject;
+            GameObject go = Instantiate(listItemNoDescFramePrefab, equipPrimaryHandContent.transform);
             ListItem script = go.GetComponent<ListItem>();
             script.SetupEquip("equip", chm.pc.primaryHandItem, "primaryHand");
         }
@@ -435,50 +435,50 @@ public class ExpMainMenu : MonoBehaviour {
         if (chm.pc.offHandItem == string.Empty || chm.pc.offHandItem == null) {
 
             if (GameBoss.instance.TotalWeaponHands() == 2) { // two-handed weapon is equipped
-                GameObject go = Instantiate(listItemNoDescFramePrefab, equipOffHandContent.transform) as GameObject;
+                GameObject go = Instantiate(listItemNoDescFramePrefab, equipOffHandContent.transform);
                 ListItem script = go.GetComponent<ListItem>();
                 script.SetupEquip("equip", "slot full", "offHand");
             } else {
-                GameObject go = Instantiate(listItemNoDescFramePrefab, equipOffHandContent.transform) as GameObject;
+                GameObject go = Instantiate(listItemNoDescFramePrefab, equipOffHandContent.transform);
                 ListItem script = go.GetComponent<ListItem>();
                 script.SetupEquip("equip", "empty slot", "offHand");
             }
 
         } else {
-            GameObject go = Instantiate(listItemNoDescFramePrefab, equipOffHandContent.transform) as GameObject;
+            GameObject go = Instantiate(listItemNoDescFramePrefab, equipOffHandContent.transform);
             ListItem script = go.GetComponent<ListItem>();
             script.SetupEquip("equip", chm.pc.offHandItem, "offHand");
         }
 
         // magic item 1
         if (chm.pc.magicSlot1 == string.Empty || chm.pc.magicSlot1 == null) {
-            GameObject go = Instantiate(listItemNoDescFramePrefab, equipMagicItem1.transform) as GameObject;
+            GameObject go = Instantiate(listItemNoDescFramePrefab, equipMagicItem1.transform);
             ListItem script = go.GetComponent<ListItem>();
             script.SetupEquip("equip", "empty slot", "magicSlot1");
         } else {
-            GameObject go = Instantiate(listItemNoDescFramePrefab, equipMagicItem1.transform) as GameObject;
+            GameObject go = Instantiate(listItemNoDescFramePrefab, equipMagicItem1.transform);
             ListItem script = go.GetComponent<ListItem>();
             script.SetupEquip("equip", chm.pc.magicSlot1, "magicSlot1");
         }
 
         // magic item 2
         if (chm.pc.magicSlot2 == string.Empty || chm.pc.magicSlot2 == null) {
-            GameObject go = Instantiate(listItemNoDescFramePrefab, equipMagicItem2.transform) as GameObject;
+            GameObject go = Instantiate(listItemNoDescFramePrefab, equipMagicItem2.transform);
             ListItem script = go.GetComponent<ListItem>();
             script.SetupEquip("equip", "empty slot", "magicSlot2");
         } else {
-            GameObject go = Instantiate(listItemNoDescFramePrefab, equipMagicItem2.transform) as GameObject;
+            GameObject go = Instantiate(listItemNoDescFramePrefab, equipMagicItem2.transform);
             ListItem script = go.GetComponent<ListItem>();
             script.SetupEquip("equip", chm.pc.magicSlot2, "magicSlot2");
         }
 
         // magic item 3
         if (chm.pc.magicSlot3 == string.Empty || chm.pc.magicSlot3 == null) {
-            GameObject go = Instantiate(listItemNoDescFramePrefab, equipMagicItem3.transform) as GameObject;
+            GameObject go = Instantiate(listItemNoDescFramePrefab, equipMagicItem3.transform);
             ListItem script = go.GetComponent<ListItem>();
             script.SetupEquip("equip", "empty slot", "magicSlot3");
         } else {
-            GameObject go = Instantiate(listItemNoDescFramePrefab, equipMagicItem3.transform) as GameObject;
+            GameObject go = Instantiate(listItemNoDescFramePrefab, equipMagicItem3.transform);
             ListItem script = go.GetComponent<ListItem>();
             script.SetupEquip("equip", chm.pc.magicSlot3, "magicSlot3");
         }
@@ -559,7 +559,7 @@ public class ExpMainMenu : MonoBehaviour {
             }
             spellChoice.Sort();
             for (int i = 0; i < spellChoice.Count; i++) {
-                GameObject go = Instantiate(listItemFramePrefab, spellScreenContent.transform) as GameObject;
+                GameObject go = Instantiate(listItemFramePrefab, spellScreenContent.transform);
                 ListItem script = go.GetComponent<ListItem>();
                 script.Setup("exploreSpell", spellChoice[i], null);
             }
@@ -574,7 +574,7 @@ public class ExpMainMenu : MonoBehaviour {
             }
             spellChoice.Sort();
             for (int i = 0; i < spellChoice.Count; i++) {
-                GameObject go = Instantiate(listItemFramePrefab, spellScreenContent.transform) as GameObject;
+                GameObject go = Instantiate(listItemFramePrefab, spellScreenContent.transform);
                 ListItem script = go.GetComponent<ListItem>();
                 script.Setup("exploreSpell", spellChoice[i], null);
             }
@@ -582,7 +582,7 @@ public class ExpMainMenu : MonoBehaviour {
         } else {
             spellScreenHeader.text = LocalizationManager.instance.GetLocalizedValue("spellScreenDefault");
             for (int i = 0; i < DataManager.spellData.items.Count; i++) {
-                GameObject go = Instantiate(listItemFramePrefab, spellScreenContent.transform) as GameObject;
+                GameObject go = Instantiate(listItemFramePrefab, spellScreenContent.transform);
                 ListItem script = go.GetComponent<ListItem>();
                 script.Setup("exploreSpell", DataManager.spellData.items[i].itemShortName, null);
             }
@@ -602,7 +602,7 @@ public class ExpMainMenu : MonoBehaviour {
         ResetUseItemScreen();
 
         for (int i = 0; i < DataManager.shopData.items.Count; i++) {
-            GameObject go = Instantiate(listItemNoDescPrefab, useContent.transform) as GameObject;
+            GameObject go = Instantiate(listItemNoDescPrefab, useContent.transform);
             ListItem script = go.GetComponent<ListItem>();
             script.Setup("use", DataManager.shopData.items[i].itemShortName, null);
         }
@@ -626,7 +626,7 @@ public class ExpMainMenu : MonoBehaviour {
     public void BuildItemScreenGeneric(string itemList, string itemShortName, string storeType = null) {
         ResetItemScreen();
 
-        GameObject go = Instantiate(itemScreenFramePrefab, itemScreen.transform) as GameObject;
+        GameObject go = Instantiate(itemScreenFramePrefab, itemScreen.transform);
         ItemScreenItem script = go.GetComponent<ItemScreenItem>();
         script.Setup(itemList, itemShortName, storeType);
     }
@@ -634,7 +634,7 @@ public class ExpMainMenu : MonoBehaviour {
     public void BuildItemScreenGenericNoFrame(string itemList, string itemShortName, string storeType = null) {
         ResetItemScreen();
 
-        GameObject go = Instantiate(itemScreenPrefab, itemScreen.transform) as GameObject;
+        GameObject go = Instantiate(itemScreenPrefab, itemScreen.transform);
         ItemScreenItem script = go.GetComponent<ItemScreenItem>();
         script.Setup(itemList, itemShortName, storeType);
     }
@@ -642,7 +642,7 @@ public class ExpMainMenu : MonoBehaviour {
     public void BuildItemScreenShop(string itemList, string itemShortName, string storeType = null) {
         ResetItemScreen();
 
-        GameObject go = Instantiate(itemScreenStorePrefab, itemScreen.transform) as GameObject;
+        GameObject go = Instantiate(itemScreenStorePrefab, itemScreen.transform);
         ItemScreenItem script = go.GetComponent<ItemScreenItem>();
         script.Setup(itemList, itemShortName, storeType);
     }
@@ -650,7 +650,7 @@ public class ExpMainMenu : MonoBehaviour {
     public void BuildItemScreenShopFrame(string itemList, string itemShortName, string storeType = null) {
         ResetItemScreen();
 
-        GameObject go = Instantiate(itemScreenFrameStorePrefab, itemScreen.transform) as GameObject;
+        GameObject go = Instantiate(itemScreenFrameStorePrefab, itemScreen.transform);
         ItemScreenItem script = go.GetComponent<ItemScreenItem>();
         script.Setup(itemList, itemShortName, storeType);
     }
@@ -658,7 +658,7 @@ public class ExpMainMenu : MonoBehaviour {
     public void BuildItemScreenNPCFrame(string itemList, string itemShortName, string npcName, string storeType = null) {
         ResetItemScreen();
 
-        GameObject go = Instantiate(itemScreenFrameStorePrefab, itemScreen.transform) as GameObject;
+        GameObject go = Instantiate(itemScreenFrameStorePrefab, itemScreen.transform);
         ItemScreenItem script = go.GetComponent<ItemScreenItem>();
         script.SetupNPC(itemList, itemShortName, npcName, storeType);
     }
@@ -666,7 +666,7 @@ public class ExpMainMenu : MonoBehaviour {
     public void BuildItemScreenEquip(string itemList, string itemShortName, string itemBodyLocation) {
         ResetItemScreen();
 
-        GameObject go = Instantiate(itemScreenFramePrefab, itemScreen.transform) as GameObject;
+        GameObject go = Instantiate(itemScreenFramePrefab, itemScreen.transform);
         ItemScreenItem script = go.GetComponent<ItemScreenItem>();
         script.SetupEquip(itemList, itemShortName, itemBodyLocation);
     }
@@ -727,14 +727,14 @@ public class ExpMainMenu : MonoBehaviour {
         }
 
         // setup avatar image
-        string a = chm.pc.charAvatar;
+        string avatarPath = chm.pc.charAvatar;
         // Sprites are loaded once and cached under the resource path as key; the frame and NPC
         // images below use the same cache.
-        if (!GameBoss.spriteObjects.ContainsKey(a)) { // is frame image in dictionary?
-            Sprite s = Resources.Load<Sprite>(a);
-            GameBoss.spriteObjects.Add(a, s);
+        if (!GameBoss.spriteObjects.ContainsKey(avatarPath)) { // is frame image in dictionary?
+            Sprite s = Resources.Load<Sprite>(avatarPath);
+            GameBoss.spriteObjects.Add(avatarPath, s);
         }
-        charInfoAvatar.sprite = GameBoss.spriteObjects[a];
+        charInfoAvatar.sprite = GameBoss.spriteObjects[avatarPath];
         charInfoName.text = chm.pc.charName;
 
         // setup frame image
@@ -750,7 +750,7 @@ public class ExpMainMenu : MonoBehaviour {
         charInfoSP.text = chm.pc.currentSpellPoints + " / " + chm.pc.maxSpellPoints;
 
         //block of text
-        GameObject go = Instantiate(textItemPrefab, charInfoContent.transform) as GameObject;
+        GameObject go = Instantiate(textItemPrefab, charInfoContent.transform);
         TextItem thisInfo = go.GetComponent<TextItem>();
         thisInfo.Setup(BuildCharInfoText());
 
@@ -835,7 +835,7 @@ public class ExpMainMenu : MonoBehaviour {
             // create a new grid item object
             string avatarName = "Icons/charAvatars/avatar" + (i + 1);
             // Avatars are numbered from 1, so numCharAvatars of 3 gives avatar1 to avatar3.
-            GameObject go = Instantiate(gridItemPrefab, gridScreenContent.transform) as GameObject;
+            GameObject go = Instantiate(gridItemPrefab, gridScreenContent.transform);
             GridItem script = go.GetComponent<GridItem>();
             script.Setup("charavatar", avatarName);
 
@@ -850,7 +850,7 @@ public class ExpMainMenu : MonoBehaviour {
         selectItemScreenHeader.text = LocalizationManager.instance.GetLocalizedValue("yourAbilityListTitle");
 
         for (int i = 0; i < chm.ability.Count; i++) {
-            GameObject go = Instantiate(listItemNoDescPrefab, selectItemScreenContent.transform) as GameObject;
+            GameObject go = Instantiate(listItemNoDescPrefab, selectItemScreenContent.transform);
             ListItem script = go.GetComponent<ListItem>();
             script.Setup("abilityList", chm.ability[i].abilityShortName, null); // itemList, itemShortName, itemType
         }
@@ -871,7 +871,7 @@ public class ExpMainMenu : MonoBehaviour {
         sortedSpellsKnown.Sort();
 
         foreach (string shortName in sortedSpellsKnown) {
-            GameObject go = Instantiate(listItemNoDescFramePrefab, spellScreenContent.transform) as GameObject;
+            GameObject go = Instantiate(listItemNoDescFramePrefab, spellScreenContent.transform);
             ListItem script = go.GetComponent<ListItem>();
             script.Setup("spellbook", shortName, null); // itemList, itemShortName, itemType
         }
@@ -891,7 +891,7 @@ public class ExpMainMenu : MonoBehaviour {
         sorted.Sort();
 
         foreach (string shortName in sorted) {
-            GameObject go = Instantiate(listItemNoDescFramePrefab, inventoryContent.transform) as GameObject;
+            GameObject go = Instantiate(listItemNoDescFramePrefab, inventoryContent.transform);
             ListItem script = go.GetComponent<ListItem>();
             script.Setup("inv", shortName, null);
         }
@@ -918,7 +918,7 @@ public class ExpMainMenu : MonoBehaviour {
         for (int i = 0; i < DataManager.shopData.items.Count; i++) {
 
             // create a new list item object
-            GameObject go = Instantiate(listItemStoreNoFrame, storeContent.transform) as GameObject;
+            GameObject go = Instantiate(listItemStoreNoFrame, storeContent.transform);
             ListItem script = go.GetComponent<ListItem>();
             script.Setup("shop", DataManager.shopData.items[i].itemShortName, null);
 
@@ -928,7 +928,7 @@ public class ExpMainMenu : MonoBehaviour {
         for (int i = 0; i < DataManager.appStoreData.items.Count; i++) {
 
             // create a new list item object
-            GameObject go = Instantiate(listItemStoreNoFrame, storeContent.transform) as GameObject;
+            GameObject go = Instantiate(listItemStoreNoFrame, storeContent.transform);
             ListItem script = go.GetComponent<ListItem>();
             script.Setup("shopGold", DataManager.appStoreData.items[i].itemShortName, null);
 
@@ -979,7 +979,7 @@ public class ExpMainMenu : MonoBehaviour {
         }
         // create "remove item" entry for the magic hand (if there's something in it)
         if (legit) {
-            GameObject go = Instantiate(listItemNoDescFramePrefab, selectItemScreenContent.transform) as GameObject;
+            GameObject go = Instantiate(listItemNoDescFramePrefab, selectItemScreenContent.transform);
             ListItem script = go.GetComponent<ListItem>();
             script.SetupEquip("selectItem", "remove item", itemBodyLocation);
         }
@@ -1027,7 +1027,7 @@ public class ExpMainMenu : MonoBehaviour {
         unsorted.Sort();
         // send the alphabetized list to build function
         for (int i = 0; i < unsorted.Count; i++) {
-            GameObject go = Instantiate(listItemNoDescFramePrefab, selectItemScreenContent.transform) as GameObject;
+            GameObject go = Instantiate(listItemNoDescFramePrefab, selectItemScreenContent.transform);
             ListItem script = go.GetComponent<ListItem>();
             script.SetupEquip("selectItem", unsorted[i], itemBodyLocation);
         }
@@ -1168,7 +1168,7 @@ public class ExpMainMenu : MonoBehaviour {
         tempArray.Sort(); // sort the list of item short names
 
         foreach (string shortName in tempArray) {
-			GameObject go = Instantiate(listItemStorePrefab,storeContent.transform) as GameObject;
+			GameObject go = Instantiate(listItemStorePrefab,storeContent.transform);
 			ListItem script = go.GetComponent<ListItem>();
             script.SetupNPCBuy("npcBuy", shortName, currentNPC.npcName, currentNPC.ShortName);
         }
@@ -1187,7 +1187,7 @@ public class ExpMainMenu : MonoBehaviour {
                 // An equipped item is counted in itemCount, so it can be sold only when a second
                 // copy exists; an unequipped one needs at least one.
                 if ((!chm.inv[i].isEquipped && chm.inv[i].itemCount >= 1) || (chm.inv[i].isEquipped && chm.inv[i].itemCount >= 2)) {
-                    GameObject go = Instantiate(listItemNoDescFramePrefab, selectItemScreenContent.transform) as GameObject;
+                    GameObject go = Instantiate(listItemNoDescFramePrefab, selectItemScreenContent.transform);
                     ListItem script = go.GetComponent<ListItem>();
                     script.SetupNPCBuy("npcSell", chm.inv[i].itemShortName, currentNPC.npcName, null); // itemList, itemShortName, npcName, itemType
                 }
@@ -1228,7 +1228,7 @@ public class ExpMainMenu : MonoBehaviour {
 
         foreach (string shortName in tempArray) {
 
-            GameObject go = Instantiate(listItemStorePrefab, spellScreenContent.transform) as GameObject;
+            GameObject go = Instantiate(listItemStorePrefab, spellScreenContent.transform);
             ListItem script = go.GetComponent<ListItem>();
             script.SetupNPCBuy("npcLearnSpell", shortName, currentNPC.npcName, null);
         }
@@ -1309,13 +1309,13 @@ public class ExpMainMenu : MonoBehaviour {
                         inThere = true;
                     }
 
-                    GameObject go = Instantiate(leaderPrefab, listScreenContent.transform) as GameObject;
+                    GameObject go = Instantiate(leaderPrefab, listScreenContent.transform);
                     LeaderItem script = go.GetComponent<LeaderItem>();
                     script.Setup((i + 1), leaders[i].charName, leaders[i].charXP.ToString("N0"), isItMe);
 
                 }
                 if (inThere == false) { // if the player isn't in the list, add them at the end
-                    GameObject go = Instantiate(leaderPrefab, listScreenContent.transform) as GameObject;
+                    GameObject go = Instantiate(leaderPrefab, listScreenContent.transform);
                     LeaderItem script = go.GetComponent<LeaderItem>();
                     // A player outside the fetched list is appended with rank 11, shown as if just
                     // past a top ten.
@@ -1365,14 +1365,14 @@ public class ExpMainMenu : MonoBehaviour {
                         inThere = true;
                     }
 
-                    GameObject go = Instantiate(leaderPrefab, listScreenContent.transform) as GameObject;
+                    GameObject go = Instantiate(leaderPrefab, listScreenContent.transform);
                     LeaderItem script = go.GetComponent<LeaderItem>();
                     script.Setup(listNumber, playerName, playerWeekly, isItMe);
 
                     listNumber++;
                 }
                 if (inThere == false) { // if the player isn't in the list, add them at the end
-                    GameObject go = Instantiate(leaderPrefab, listScreenContent.transform) as GameObject;
+                    GameObject go = Instantiate(leaderPrefab, listScreenContent.transform);
                     LeaderItem script = go.GetComponent<LeaderItem>();
                     // A player outside the weekly list is shown at the next rank after the last
                     // row, with their own weekly kill count.
@@ -1501,7 +1501,7 @@ public class ExpMainMenu : MonoBehaviour {
 
         for (int i = 0; i < DataManager.awardData.items.Count; i++) {
             if (DataManager.awardData.items[i].isActive) {
-                GameObject go = Instantiate(awardGridPrefab, awardGridContent.transform) as GameObject;
+                GameObject go = Instantiate(awardGridPrefab, awardGridContent.transform);
                 AwardGrid script = go.GetComponent<AwardGrid>();
                 script.SetupGrid(DataManager.awardData.items[i].awardShortName, itemScreen);
             }
@@ -1670,7 +1670,7 @@ public class ExpMainMenu : MonoBehaviour {
         tempArray.Sort(); // sort the list of item short names
 
         foreach (string shortName in tempArray) {
-            GameObject go = Instantiate(listItemStorePrefab, storeContent.transform) as GameObject;
+            GameObject go = Instantiate(listItemStorePrefab, storeContent.transform);
             ListItem script = go.GetComponent<ListItem>();
             script.SetupNPCBuy("npcBuy", shortName, currentTown.merchantName, null);
         }
@@ -1697,7 +1697,7 @@ public class ExpMainMenu : MonoBehaviour {
         tempArray.Sort(); // sort the list of item short names
 
         foreach (string shortName in tempArray) {
-            GameObject go = Instantiate(listItemStorePrefab, storeContent.transform) as GameObject;
+            GameObject go = Instantiate(listItemStorePrefab, storeContent.transform);
             ListItem script = go.GetComponent<ListItem>();
             script.SetupNPCBuy("npcBuy", shortName, currentTown.wizardName, null);
         }
@@ -1736,7 +1736,7 @@ public class ExpMainMenu : MonoBehaviour {
 
         foreach (string shortName in tempArray) {
 
-            GameObject go = Instantiate(listItemStorePrefab, spellScreenContent.transform) as GameObject;
+            GameObject go = Instantiate(listItemStorePrefab, spellScreenContent.transform);
             ListItem script = go.GetComponent<ListItem>();
             script.SetupNPCBuy("npcLearnSpell", shortName, currentTown.wizardName, null);
         }

@@ -377,7 +377,7 @@ public class LevelUp : MonoBehaviour
 
     public void LevelUpButton()
     {
-        string temp = string.Empty;
+        string abilityShortName = string.Empty;
 
         if (deepDebug == true)
         { Debug.Log("[LevelUp] Level Up / Next button clicked"); }
@@ -415,7 +415,7 @@ public class LevelUp : MonoBehaviour
             }
 
             // convert the ability selected back into the shortname
-            temp = DataManager.instance.GetAbilityShortName(abilityPicked);
+            abilityShortName = DataManager.instance.GetAbilityShortName(abilityPicked);
 
             // Alter player based on standard bonuses
             chm.pc.maxHP += 2;
@@ -431,35 +431,33 @@ public class LevelUp : MonoBehaviour
                 { Debug.Log("[LevelUp] Proficiency bonus added, character proficiency now " + chm.pc.charProfBonus); }
             }
 
-            string thisStat;
             if (incStat == true)
             {
                 // The stat is raised before the CON modifier is read, so a CON point picked this
                 // level already counts toward the HP bonus below.
-                thisStat = pickedStat;
-                if (thisStat == "str")
+                if (pickedStat == "str")
                 { chm.pc.charStrBase += 1; }
-                else if (thisStat == "dex")
+                else if (pickedStat == "dex")
                 { chm.pc.charDexBase += 1; }
-                else if (thisStat == "con")
+                else if (pickedStat == "con")
                 { chm.pc.charConBase += 1; }
-                else if (thisStat == "int")
+                else if (pickedStat == "int")
                 { chm.pc.charIntBase += 1; }
-                else if (thisStat == "wis")
+                else if (pickedStat == "wis")
                 { chm.pc.charWisBase += 1; }
-                else if (thisStat == "cha")
+                else if (pickedStat == "cha")
                 { chm.pc.charChaBase += 1; }
             }
 
-            int tempMod;
+            int conMod;
             if (incConHP == true)
             {
-                tempMod = GameCalc.StatMod(chm.pc.charConBase);
+                conMod = GameCalc.StatMod(chm.pc.charConBase);
                 // Zero or negative CON modifiers add nothing. HP is never reduced here.
-                if (tempMod > 0)
+                if (conMod > 0)
                 {
-                    chm.pc.maxHP += tempMod;
-                    chm.pc.currentHP += tempMod;
+                    chm.pc.maxHP += conMod;
+                    chm.pc.currentHP += conMod;
                     if (deepDebug == true)
                     { Debug.Log("[LevelUp] Con Mod HP bonus added, character max HP now " + chm.pc.maxHP); }
                 }
@@ -474,47 +472,47 @@ public class LevelUp : MonoBehaviour
             // excluded from being added to the playercharacter, but still created a unique stat
             // change - such as adding more hp.
             // Exclusions: Hit points, Armor, Weapon
-            if (temp == "+1 hit point")
+            if (abilityShortName == "+1 hit point")
             {
                 chm.pc.maxHP += 1;
                 chm.pc.currentHP += 1;
                 if (deepDebug == true)
                 { Debug.Log("[LevelUp] Character selected +1 hit point as ability, hit point added, character max HP now " + chm.pc.maxHP); }
             }
-            else if (temp == "+1 spell point")
+            else if (abilityShortName == "+1 spell point")
             {
                 chm.pc.maxSpellPoints += 1;
                 chm.pc.currentSpellPoints += 1;
                 if (deepDebug == true)
                 { Debug.Log("[LevelUp] Character selected +1 spell point as ability, spell point added, character max SP now " + chm.pc.maxSpellPoints); }
             }
-            else if (temp == "+1 spell slot")
+            else if (abilityShortName == "+1 spell slot")
             {
                 chm.pc.spellSlots += 1;
                 if (deepDebug == true)
                 { Debug.Log("[LevelUp] Character selected +1 spell slot as ability, spell slot added, character spell slots now " + chm.pc.spellSlots); }
             }
-            else if (GameBoss.instance.ArmorProficiency().Contains(temp) == true)
+            else if (GameBoss.instance.ArmorProficiency().Contains(abilityShortName) == true)
             {
-                chm.pc.AddToList("armorProficiencies", temp);
+                chm.pc.AddToList("armorProficiencies", abilityShortName);
                 if (deepDebug == true)
-                { Debug.Log("[LevelUp] Character selected armor proficiency as ability, added to character armor proficiency list: " + temp); }
+                { Debug.Log("[LevelUp] Character selected armor proficiency as ability, added to character armor proficiency list: " + abilityShortName); }
             }
-            else if (GameBoss.instance.WeaponProficiency().Contains(temp) == true)
+            else if (GameBoss.instance.WeaponProficiency().Contains(abilityShortName) == true)
             {
-                chm.pc.AddToList("weaponProficiencies", temp);
+                chm.pc.AddToList("weaponProficiencies", abilityShortName);
                 if (deepDebug == true)
-                { Debug.Log("[LevelUp] Character selected weapon proficiency as ability, added to character weapon proficiency list: " + temp); }
+                { Debug.Log("[LevelUp] Character selected weapon proficiency as ability, added to character weapon proficiency list: " + abilityShortName); }
             }
             else
             {
                 // add ability object in list to chm list
                 CharAbility newAbility = new CharAbility();
-                newAbility.abilityShortName = temp;
+                newAbility.abilityShortName = abilityShortName;
                 newAbility.characterId = chm.pc;
 
                 // additional states for certain abilities
-                if (temp == "spellcasting")
+                if (abilityShortName == "spellcasting")
                 {
                     // Taking spellcasting sets spell points and slots to 1 rather than adding to
                     // them.
@@ -523,29 +521,29 @@ public class LevelUp : MonoBehaviour
                     chm.pc.spellSlots = 1;
                     ExploreManager.instance.UpdateFSpell(true);
                 }
-                if (temp == "cantrip 1")
+                if (abilityShortName == "cantrip 1")
                 {
                     chm.pc.cantripSlots = 1;
                     ExploreManager.instance.UpdateFCantrip(true);
                 }
-                if (temp == "cantrip 2" || temp == "cantrip 3" || temp == "cantrip 4" || temp == "cantrip 5")
+                if (abilityShortName == "cantrip 2" || abilityShortName == "cantrip 3" || abilityShortName == "cantrip 4" || abilityShortName == "cantrip 5")
                 {
                     chm.pc.cantripSlots += 1;
                 }
-                if (temp == "battle rage 1")
+                if (abilityShortName == "battle rage 1")
                 {
                     newAbility.abilityCountCurrent = 1;
                     newAbility.abilityCountMax = 1;
                 }
                 // Later ranks add no separate count. They raise the use count stored on the
                 // "battle rage 1" record, so that record has to be in chm.ability already.
-                if (temp == "battle rage 2" || temp == "battle rage 3" || temp == "battle rage 4" || temp == "battle rage 5")
+                if (abilityShortName == "battle rage 2" || abilityShortName == "battle rage 3" || abilityShortName == "battle rage 4" || abilityShortName == "battle rage 5")
                 {
-                    int temp2 = chm.GetAbilityIndex("battle rage 1");
-                    chm.ability[temp2].abilityCountCurrent += 1;
-                    chm.ability[temp2].abilityCountMax += 1;
+                    int rageIndex = chm.GetAbilityIndex("battle rage 1");
+                    chm.ability[rageIndex].abilityCountCurrent += 1;
+                    chm.ability[rageIndex].abilityCountMax += 1;
                 }
-                if (temp == "adrenaline rush")
+                if (abilityShortName == "adrenaline rush")
                 {
                     newAbility.abilityCountCurrent = 1;
                     newAbility.abilityCountMax = 1;
@@ -571,14 +569,14 @@ public class LevelUp : MonoBehaviour
                 Analytics.CustomEvent("character level up", new Dictionary<string, object>
                 {
                     { "level", chm.pc.charLevel },
-                    { "ability", temp }
+                    { "ability", abilityShortName }
                 });
             }
 
             // facebook analytics with level and ability selected
             var levelParams = new Dictionary<string, object>();
             levelParams["fb_level"] = chm.pc.charLevel;
-            levelParams["fb_description"] = temp;
+            levelParams["fb_description"] = abilityShortName;
             FB.LogAppEvent(AppEventName.AchievedLevel, null, levelParams);
 
             // closeout process

@@ -69,9 +69,7 @@ public class LocalizationManager : MonoBehaviour
     {
         localizedText = new Dictionary<string, string>();
 
-        string dataAsJson = readResult;
-
-        dataAsJson = dataAsJson.Trim();
+        string dataAsJson = readResult.Trim();
 
         LocalizationData loadedData = JsonUtility.FromJson<LocalizationData>(dataAsJson);
 
